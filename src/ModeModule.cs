@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ModeModule : MonoBehaviour {
+
+	public static ModeModule Instance;
+
+	void Awake(){
+		Instance = this;
+	}
+
+}
