@@ -51,6 +51,7 @@ public class PlayerLevel : MonoBehaviour {
 	{
 		int playerEXP_L = ES2.Load<int>("PlayerEXP");
 		playerEXP_L += value;
+		ES2.Save(playerEXP_L,"PlayerEXP");
 		int check_L = 0;
 		for (int i = 0; i < LevelCSV.Count; i++) {
 			if(playerEXP_L < (int)LevelCSV[i]["EXP"]){

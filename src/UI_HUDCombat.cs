@@ -1107,15 +1107,15 @@ public class UI_HUDCombat : MonoBehaviour {
 
 	/// <summary>
 	/// Creating with an empty name lets Photon generate one. Only the keys listed in
-	/// CustomRoomPropertiesForLobby are visible in the lobby room list. "r_oncombat" is listed but
-	/// not given an initial value, and "r_zombiecount" is set but not listed.
+	/// CustomRoomPropertiesForLobby are visible in the lobby room list. "r_zombiecount" is set but
+	/// not listed.
 	/// </summary>
 	public void Create_HvsH_Room(){
 		Do_NoManualRoom();
 		RoomOptions myroom = new RoomOptions();
 		myroom.CustomRoomPropertiesForLobby = new string[] {"r_mode", "r_gameend", "r_initime", "r_blueteamkill", "r_redteamkill", "r_peoplecount", "r_oncombat"};
 		myroom.MaxPlayers = (byte)Room_Property.Instance.MaxPlayer_TeamBattle;
-		Hashtable myCustomRoomProperties = new Hashtable(){{"r_mode", "teambattle"},{"r_gameend", false},{"r_initime", 0},{"r_blueteamkill", 0},{"r_redteamkill", 0},{"r_peoplecount", 0},{"r_zombiecount", 0}};
+		Hashtable myCustomRoomProperties = new Hashtable(){{"r_mode", "teambattle"},{"r_gameend", false},{"r_initime", 0d},{"r_blueteamkill", 0},{"r_redteamkill", 0},{"r_peoplecount", 0},{"r_zombiecount", 0},{"r_oncombat", false}};
 		myroom.CustomRoomProperties = myCustomRoomProperties;
         PhotonNetwork.CreateRoom(string.Empty, myroom, TypedLobby.Default);
 	}
@@ -1139,7 +1139,7 @@ public class UI_HUDCombat : MonoBehaviour {
 		RoomOptions myroom = new RoomOptions();
 		myroom.CustomRoomPropertiesForLobby = new string[] {"r_mode", "r_gameend", "r_initime", "r_blueteamkill", "r_redteamkill", "r_peoplecount", "r_oncombat"};
 		myroom.MaxPlayers = (byte)Room_Property.Instance.MaxPlayer_Defence;
-		Hashtable myCustomRoomProperties = new Hashtable(){{"r_mode", "defence"},{"r_gameend", false},{"r_initime", 0},{"r_blueteamkill", 0},{"r_redteamkill", 0},{"r_peoplecount", 0},{"r_zombiecount", 0}};
+		Hashtable myCustomRoomProperties = new Hashtable(){{"r_mode", "defence"},{"r_gameend", false},{"r_initime", 0d},{"r_blueteamkill", 0},{"r_redteamkill", 0},{"r_peoplecount", 0},{"r_zombiecount", 0},{"r_oncombat", false}};
 		myroom.CustomRoomProperties = myCustomRoomProperties;
 		PhotonNetwork.CreateRoom(string.Empty,myroom,TypedLobby.Default);
 	}
@@ -1159,7 +1159,7 @@ public class UI_HUDCombat : MonoBehaviour {
 		RoomOptions myroom = new RoomOptions();
 		myroom.CustomRoomPropertiesForLobby = new string[] {"r_mode", "r_gameend", "r_initime", "r_blueteamkill", "r_redteamkill", "r_peoplecount", "r_oncombat"};
 		myroom.MaxPlayers = (byte)Room_Property.Instance.MaxPlayer_Zombie;
-		Hashtable myCustomRoomProperties = new Hashtable(){{"r_mode", "zombie"},{"r_gameend", false},{"r_initime", 0},{"r_blueteamkill", 0},{"r_redteamkill", 0},{"r_peoplecount", 0},{"r_zombiecount", 0}};
+		Hashtable myCustomRoomProperties = new Hashtable(){{"r_mode", "zombie"},{"r_gameend", false},{"r_initime", 0d},{"r_blueteamkill", 0},{"r_redteamkill", 0},{"r_peoplecount", 0},{"r_zombiecount", 0},{"r_oncombat", false}};
 		myroom.CustomRoomProperties = myCustomRoomProperties;
         PhotonNetwork.CreateRoom(string.Empty, myroom, TypedLobby.Default);
 	}
@@ -1179,7 +1179,7 @@ public class UI_HUDCombat : MonoBehaviour {
 		RoomOptions myroom = new RoomOptions();
 		myroom.CustomRoomPropertiesForLobby = new string[] {"r_mode", "r_gameend", "r_initime", "r_blueteamkill", "r_redteamkill", "r_peoplecount", "r_oncombat"};
 		myroom.MaxPlayers = (byte)Room_Property.Instance.MaxPlayer_ZombieIO;
-		Hashtable myCustomRoomProperties = new Hashtable(){{"r_mode", "zombieio"},{"r_gameend", false},{"r_initime", 0},{"r_blueteamkill", 0},{"r_redteamkill", 0},{"r_peoplecount", 0},{"r_zombiecount", 0}};
+		Hashtable myCustomRoomProperties = new Hashtable(){{"r_mode", "zombieio"},{"r_gameend", false},{"r_initime", 0d},{"r_blueteamkill", 0},{"r_redteamkill", 0},{"r_peoplecount", 0},{"r_zombiecount", 0},{"r_oncombat", false}};
 		myroom.CustomRoomProperties = myCustomRoomProperties;
         PhotonNetwork.CreateRoom(string.Empty, myroom, TypedLobby.Default);
 	}
@@ -1190,6 +1190,7 @@ public class UI_HUDCombat : MonoBehaviour {
 		PhotonNetwork.RemovePlayerCustomProperties(null);
 		Room_Property.Instance.propsToSet.Clear();
 		Room_Property.Instance.someCustomPropertiesToSet.Clear();
+		PhotonNetwork.LeaveRoom(); 
 		SceneManager.LoadScene("combat");
 	}
 
