@@ -137,9 +137,9 @@ namespace Example
             var hud = Make<UI_HUDCombat>();
             hud.DeadDisplayTime_Set = 3; hud.DamagedDirectionDisplayTime_Set = 1; hud.DamagedDisplayTime_Set = 1; hud.CenterMassageTime_Set = 3;
             hud.UICamera = Child(hud.gameObject, "UICamera", new Vector3(0, -10000, 0)).AddComponent<Camera>();
-            var look = Child(hud.UICamera.gameObject, "TouchForRotaion");
+            var look = Child(hud.UICamera.gameObject, "TouchForRotaion", new Vector3(0, 0, 9000));
             look.tag = "Rotation";
-            look.AddComponent<Collider>().radius = 2000;
+            look.AddComponent<Collider>().radius = 5000;
             hud.TouchForRotaion = look.transform;
             hud.MovePad = Child(hud.gameObject, "MovePad");
             hud.MovePad.AddComponent<UIJoystick>().radius = 50;
@@ -198,7 +198,10 @@ namespace Example
                 ((AudioSource)f.GetValue(soundManager)).volume = 0.8f;
             Fill(Make<Sound>());
             Fill(Make<StartPopUp>());
-            Fill(Make<Coupon>());
+            var coupon = Make<Coupon>();
+            foreach (var n in new[] { 1, 2, 3 })
+                typeof(Coupon).GetField("Reward_" + n + "_Amount_Ob").SetValue(coupon, ((Component)Value(coupon.gameObject, "Reward_" + n + "_Amount_Ob", typeof(UISprite), "Reward_" + n + "_Amount_Ob")).gameObject);
+            Fill(coupon);
             var review = Make<Review>(); review.Rewards = 100; review.ReviewURL_Android = "https://store.example/review"; Fill(review);
             var facebook = Make<FacebookLike>(); facebook.Rewards = 100; facebook.FacebookURL = "https://social.example/zombietown"; Fill(facebook);
             var video = Make<Video>(); video.URL = "https://video.example/zombietown"; Fill(video);

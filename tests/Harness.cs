@@ -80,12 +80,14 @@ public abstract class GameTest : IDisposable
     public static void Do(params string[] lines) { foreach (var l in lines) Program.Run(l); }
 
     /// <summary>What the example prints for these lines.</summary>
-    public static string Printed(params string[] lines)
+    public static string Printed(params string[] lines) => Captured(() => Do(lines));
+
+    public static string Captured(Action action)
     {
         var old = Console.Out;
         var sw = new StringWriter();
         Console.SetOut(sw);
-        try { Do(lines); } finally { Console.SetOut(old); }
+        try { action(); } finally { Console.SetOut(old); }
         return sw.ToString();
     }
 

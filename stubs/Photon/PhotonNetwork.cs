@@ -268,7 +268,7 @@ public static class PhotonNetwork
     public static bool JoinLobby() => JoinLobby(TypedLobby.Default);
     public static bool JoinLobby(TypedLobby lobby)
     {
-        if (state != ClientState.ConnectedToMaster) return Refuse("JoinLobby");
+        if (state != ClientState.ConnectedToMaster && state != ClientState.JoinedLobby) return Refuse("JoinLobby");
         Send(new JsonObject { ["op"] = "lobby" });
         return true;
     }

@@ -164,7 +164,7 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public int cullingMask = ~0;
         /// <summary>As for NGUI's orthographic UI camera: one unit a pixel, the screen's centre on the camera, looking along +z.</summary>
-        public Ray ScreenPointToRay(Vector2 p) => new Ray(transform.position + new Vector3(p.x - Screen.width / 2f, p.y - Screen.height / 2f, -1000f), Vector3.forward);
+        public Ray ScreenPointToRay(Vector2 p) => new Ray(transform.position + new Vector3(p.x - Screen.width / 2f, p.y - Screen.height / 2f, 0f), Vector3.forward);
     }
 
     public static class Screen
