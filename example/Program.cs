@@ -88,7 +88,7 @@ namespace Example
                     default: Console.WriteLine("unknown command: " + words[0]); break;
                 }
             }
-            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is InvalidOperationException)
+            catch (Exception e)
             {
                 Console.WriteLine("can't do that: " + e.Message);
             }
@@ -162,19 +162,20 @@ namespace Example
             foreach (var o in live)
             {
                 var label = o.GetComponent<UILabel>();
-                if (label != null && label.text != "" && (filter == null || Path(o).Contains(filter) || label.text.Contains(filter)))
+                if (label != null && !string.IsNullOrEmpty(label.text) && (filter == null || Path(o).Contains(filter) || label.text.Contains(filter)))
                     Console.WriteLine("label " + Path(o) + ": " + label.text.Replace("\n", " | "));
             }
             foreach (var list in live.Select(o => o.GetComponent<UITextList>()).Where(l => l != null))
                 foreach (var line in list.lines) Console.WriteLine("chat " + line);
             if (filter != null)
-                foreach (var o in live.Where(o => o.name.Contains(filter))) Console.WriteLine("object " + Path(o));
+                foreach (var o in live.Where(o => o.name.Contains(filter)))
+                    Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "object {0} at ({1:0.00}, {2:0.00}, {3:0.00})", Path(o), o.transform.position.x, o.transform.position.y, o.transform.position.z));
             foreach (var o in live)
             {
                 var pc = o.GetComponent<PlayerController_Z>();
                 if (pc == null) continue;
                 var p = o.transform.position;
-                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "character {0} {1} hp {2}/{3} at ({4:0.0}, {5:0.0}, {6:0.0}) facing {7:0}{8}",
+                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "character {0} {1} hp {2}/{3} at ({4:0.00}, {5:0.00}, {6:0.00}) facing {7:0.00}{8}",
                     pc.PlayerName_S, pc.PlayerTag, pc.CurHP, pc.MaxHP, p.x, p.y, p.z, o.transform.eulerAngles.y, pc.PV.isMine ? " (you)" : ""));
             }
             foreach (var m in live.Select(o => o.GetComponent<Monster>()).Where(m => m != null && m.Alive))

@@ -266,6 +266,7 @@ namespace Example
                 var m = Child(defence.gameObject, "Monster_" + i, new Vector3((float)Math.Sin(a) * 30, 0, (float)Math.Cos(a) * 30));
                 m.SetActive(false);
                 View(m);
+                m.GetComponent<PhotonView>().ObservedComponents.Add(m.transform);
                 m.AddComponent<CharacterController>();
                 var monster = m.AddComponent<Monster>();
                 monster.nvAgent = m.AddComponent<NavMeshAgent>();
@@ -357,7 +358,7 @@ namespace Example
         static GameObject Character()
         {
             var root = new GameObject("Character");
-            root.AddComponent<PhotonView>();
+            root.AddComponent<PhotonView>().ObservedComponents.Add(root.transform);
             var controller = root.AddComponent<CharacterController>();
             var pc = root.AddComponent<PlayerController_Z>();
             pc.Controller = controller;
@@ -365,9 +366,9 @@ namespace Example
             pc.DamageDecalTime = 0.5f; pc.AssistTime_Set = 10; pc.DeadingTime = 3; pc.Hit_Text_Time_Set = 1;
             pc.HeadCollider = Hitbox(root, "HeadCollider", "Head", 2.6f, 0.3f);
             pc.BodyCollider = Hitbox(root, "BodyCollider", "Body", 1.6f, 0.8f);
-            pc.MeleeCollider = Child(root, "MeleeCollider", new Vector3(0, 1.5f, 1));
+            pc.MeleeCollider = Child(root, "MeleeCollider", new Vector3(0, 2, 1));
             pc.MeleeCollider.layer = LayerMask.NameToLayer("MeleeAttackCollider");
-            var melee = pc.MeleeCollider.AddComponent<Collider>(); melee.isTrigger = true; melee.radius = 1.2f;
+            var melee = pc.MeleeCollider.AddComponent<Collider>(); melee.isTrigger = true; melee.radius = 1;
             pc.MeleeCollider.AddComponent<MeleeAttackCol>().Player = root;
             pc.PlayerName_Ob = Child(root, "PlayerName_Ob", new Vector3(0, 3, 0));
             pc.PlayerName = Child(pc.PlayerName_Ob, "PlayerName").AddComponent<UILabel>();

@@ -102,12 +102,14 @@ public abstract class GameTest : IDisposable
 
         public Copy(int port, string name)
         {
-            var info = new ProcessStartInfo("dotnet", "\"" + Built("example", "Example.dll") + "\"") { RedirectStandardInput = true, RedirectStandardOutput = true };
+            var info = new ProcessStartInfo("dotnet", "\"" + Built("example", "Example.dll") + "\"") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
             info.Environment["PHOTON_SERVER"] = "127.0.0.1:" + port;
             info.Environment["ES2_PATH"] = Save;
             process = Process.Start(info);
             process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
+            process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
             process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
             Type("wait 2", "type UserSingleton.UserName_T " + name, "click UserSingleton.Confirm_PlayerName");
         }
 

@@ -152,7 +152,10 @@ public class PhotonView : MonoBehaviour
     int id;
     public int ownerId;
     public ViewSynchronization synchronization = ViewSynchronization.UnreliableOnChange;
+    /// <summary>Where it holds the Transform, the owner also sends position, rotation and scale.</summary>
+    public List<Component> ObservedComponents = new List<Component>();
     internal string lastSent;
+    internal bool ObservesTransform => ObservedComponents.Contains(transform);
 
     /// <summary>Setting the ID registers the view, so messages for that ID reach it.</summary>
     public int viewID
@@ -181,6 +184,7 @@ public class PhotonView : MonoBehaviour
     {
         var s = (PhotonView)source;
         ownerId = s.ownerId; synchronization = s.synchronization; enabled = s.enabled;
+        ObservedComponents = s.ObservedComponents.Select(c => (Component)map(c)).ToList();
     }
 }
 
@@ -513,6 +517,12 @@ public static class PhotonNetwork
                 if (!inRoom || !views.TryGetValue((int)m["view"], out var sv) || sv == null) break;
                 var stream = new PhotonStream(false, m["data"].AsArray().Select(Wire.Decode).ToList());
                 var info = new PhotonMessageInfo { sender = PhotonPlayer.Find((int)m["sender"]), photonView = sv, timestamp = time };
+                if (sv.ObservesTransform)
+                {
+                    sv.transform.position = (Vector3)stream.ReceiveNext();
+                    sv.transform.rotation = (Quaternion)stream.ReceiveNext();
+                    sv.transform.localScale = (Vector3)stream.ReceiveNext();
+                }
                 foreach (var c in Observed(sv)) Engine.Call(c, "OnPhotonSerializeView", stream, info);
                 break;
             case "lost":
@@ -536,9 +546,10 @@ public static class PhotonNetwork
         {
             if (v == null || v.synchronization == ViewSynchronization.Off || !v.isMine || !v.gameObject.activeInHierarchy) continue;
             var observed = Observed(v).ToList();
-            if (observed.Count == 0) continue;
+            if (observed.Count == 0 && !v.ObservesTransform) continue;
             var data = new List<object>();
             var stream = new PhotonStream(true, data);
+            if (v.ObservesTransform) { data.Add(v.transform.position); data.Add(v.transform.rotation); data.Add(v.transform.localScale); }
             var info = new PhotonMessageInfo { sender = player, photonView = v, timestamp = time };
             foreach (var c in observed) Engine.Call(c, "OnPhotonSerializeView", stream, info);
             var encoded = new JsonArray(data.Select(Wire.Encode).ToArray());
