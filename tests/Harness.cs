@@ -142,3 +142,42 @@ public abstract class GameTest : IDisposable
         }
     }
 }
+
+/// <summary>Another player on the server, speaking the wire protocol directly.</summary>
+public sealed class OtherPlayer : IDisposable
+{
+    readonly TcpClient tcp;
+    readonly StreamWriter writer;
+    public int Actor;
+
+    public OtherPlayer(int port)
+    {
+        tcp = new TcpClient("127.0.0.1", port);
+        writer = new StreamWriter(tcp.GetStream()) { AutoFlush = true };
+        var reader = new StreamReader(tcp.GetStream());
+        new Thread(() =>
+        {
+            try
+            {
+                string line;
+                while ((line = reader.ReadLine()) != null)
+                    if (line.Contains("\"ev\":\"joined\"")) Actor = System.Text.Json.Nodes.JsonNode.Parse(line)["actor"].GetValue<int>();
+            }
+            catch (IOException) { }
+        }) { IsBackground = true }.Start();
+        Send("{\"op\":\"hello\",\"nick\":\"Other\"}");
+    }
+
+    public void Send(string json) => writer.WriteLine(json);
+
+    /// <summary>Creates a room of the mode with the lobby-listed properties the game's own rooms have.</summary>
+    public void Create(string name, string mode, int max, bool visible)
+    {
+        Send("{\"op\":\"create\",\"name\":\"" + name + "\",\"max\":" + max + ",\"open\":true,\"visible\":" + (visible ? "true" : "false") +
+             ",\"props\":{\"r_mode\":[\"s\",\"" + mode + "\"],\"r_gameend\":[\"b\",false],\"r_initime\":[\"d\",0],\"r_blueteamkill\":[\"i\",0],\"r_redteamkill\":[\"i\",0],\"r_peoplecount\":[\"i\",0],\"r_zombiecount\":[\"i\",0],\"r_oncombat\":[\"b\",false]}" +
+             ",\"lobbyProps\":[\"r_mode\",\"r_gameend\",\"r_initime\",\"r_blueteamkill\",\"r_redteamkill\",\"r_peoplecount\",\"r_oncombat\"],\"nick\":\"Other\",\"pprops\":{}}");
+        for (int i = 0; i < 250 && Actor == 0; i++) Thread.Sleep(20);
+    }
+
+    public void Dispose() => tcp.Close();
+}

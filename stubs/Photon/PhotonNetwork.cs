@@ -411,7 +411,7 @@ public static class PhotonNetwork
     /// <summary>Handles the messages that came in since the last frame.</summary>
     static void Dispatch()
     {
-        while (inbox.TryDequeue(out var m))
+        for (int n = inbox.Count; n > 0 && inbox.TryDequeue(out var m); n--)
         {
             try { Handle(m); }
             catch (Exception e) { Engine.LogException(e); }
