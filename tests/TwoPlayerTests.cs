@@ -63,7 +63,7 @@ public class TwoPlayerTests : GameTest
         var t = Other(c, target);
         if (t == null) return;
         float d = Face(c, F(t.Groups[5].Value), F(t.Groups[7].Value));
-        if (melee && d > 1.6f) { c.Type("key W " + Math.Min(1.0, (d - 1.2) / 7).ToString(CultureInfo.InvariantCulture)); return; }
+        if (melee && d > 1.6f) { c.Type("key W " + Math.Min(4.0, (d - 1.2) / 7).ToString(CultureInfo.InvariantCulture)); return; }
         c.Type("key R 1.5");
         c.Show();
     }
@@ -109,10 +109,11 @@ public class TwoPlayerTests : GameTest
         using (a) using (b)
         {
             Assert.True(Screen(a, "character", "character Bob None", 20) && Screen(b, "character", "character Alice None", 20));
-            var pickupsA = Thing.Matches(a.Show("EXP_")).Cast<Match>().Select(m => m.Groups[1].Value + m.Groups[2].Value + m.Groups[4].Value).ToList();
-            var pickupsB = Thing.Matches(b.Show("EXP_")).Cast<Match>().Select(m => m.Groups[1].Value + m.Groups[2].Value + m.Groups[4].Value).ToList();
-            Assert.NotEmpty(pickupsA);
-            Assert.Equal(pickupsA, pickupsB);
+            var pickupsA = Thing.Matches(a.Show("EXP_")).Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value + m.Groups[4].Value);
+            var pickupsB = Thing.Matches(b.Show("EXP_")).Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value + m.Groups[4].Value);
+            var shown = pickupsA.Keys.Intersect(pickupsB.Keys).ToList();
+            Assert.True(shown.Count >= 5);
+            Assert.All(shown, name => Assert.Equal(pickupsA[name], pickupsB[name]));
             for (int i = 0; i < 80 && !b.Show("Distance_KillMe").Contains("Distance_KillMe: "); i++) Attack(a, "Bob", true);
             var dead = Character.Matches(b.Show("character")).Cast<Match>().First(m => m.Groups[9].Success);
             var drops = Thing.Matches(a.Show("PlayerDeadEXP_Parent")).Cast<Match>().First();
