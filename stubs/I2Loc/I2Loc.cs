@@ -16,11 +16,9 @@ namespace I2.Loc
 
     public class Localize : MonoBehaviour
     {
-        public string Term;
         /// <summary>Sets the label on this object to the term's translation.</summary>
         public void SetTerm(string term)
         {
-            Term = term;
             var label = GetComponent<UILabel>();
             if (label != null) label.text = LocalizationManager.GetTranslation(term);
         }

@@ -63,7 +63,6 @@ public class PhotonStream
     int next;
     public PhotonStream(bool write, List<object> data) { isWriting = write; this.data = data; }
     public bool isWriting { get; }
-    public bool isReading => !isWriting;
     public void SendNext(object value) => data.Add(value);
     public object ReceiveNext() => data[next++];
 }
@@ -164,7 +163,6 @@ public class PhotonView : MonoBehaviour
         set { id = value; if (value != 0) PhotonNetwork.views[value] = this; }
     }
     /// <summary>Scene views (owner 0) belong to the master client.</summary>
-    public PhotonPlayer owner => ownerId == 0 ? PhotonNetwork.masterClient : PhotonPlayer.Find(ownerId);
     public bool isMine => ownerId == 0 ? (!PhotonNetwork.inRoom || PhotonNetwork.isMasterClient) : ownerId == PhotonNetwork.player.ID;
 
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
@@ -218,7 +216,6 @@ public static class PhotonNetwork
     public static int countOfRooms { get; private set; }
     public static double time => clock.Elapsed.TotalSeconds + timeOffset;
     public static bool isMasterClient => inRoom && masterId == player.ID;
-    public static PhotonPlayer masterClient => inRoom ? PhotonPlayer.Find(masterId) : null;
     public static PhotonPlayer[] playerList => players.OrderBy(p => p.Key).Select(p => p.Value).ToArray();
 
     static string Address => Environment.GetEnvironmentVariable("PHOTON_SERVER") is string s && s != "" ? s : "127.0.0.1:5055";

@@ -342,11 +342,9 @@ namespace UnityEngine
         public static T Build<T>(Func<T> build) { T result = default; Engine.Build(() => result = build()); return result; }
         public static void LoadScene(string name) => Engine.LoadNow(name);
         public static void Frame(float deltaTime) => Engine.Frame(deltaTime);
-        public static int FrameCount => Engine.frame;
         public static void SetKey(KeyCode key, bool down) { if (down) Input.keys.Add(key); else Input.keys.Remove(key); }
         public static void SetTouches(params Touch[] touches) => Input.touchList = touches;
         /// <summary>The scene's live objects, in creation order.</summary>
         public static IReadOnlyList<GameObject> Objects => Engine.objects.Where(o => !o.destroyed).ToList();
-        public static T FindObject<T>() where T : Component => Engine.objects.Where(o => !o.isAsset).Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
     }
 }

@@ -75,12 +75,10 @@ namespace UnityEngine
         public bool CompareTag(string t) => tag == t;
 
         /// <summary>Calls the method on every script of this object that has it.</summary>
-        public void SendMessage(string method, object value) => SendMessage(method, new[] { value });
-        public void SendMessage(string method) => SendMessage(method, Array.Empty<object>());
-        void SendMessage(string method, object[] args)
+        public void SendMessage(string method, object value)
         {
             foreach (var c in components.ToArray())
-                if (c is MonoBehaviour && !c.destroyed) Engine.Call(c, method, args);
+                if (c is MonoBehaviour && !c.destroyed) Engine.Call(c, method, value);
         }
 
         /// <summary>The first active object of the scene with this name, or with this path from a root.</summary>

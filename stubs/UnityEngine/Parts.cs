@@ -197,7 +197,6 @@ namespace UnityEngine
         public readonly Dictionary<string, object> values = new Dictionary<string, object>();
         public void SetColor(string name, Color c) => values[name] = c;
         public void SetFloat(string name, float f) => values[name] = f;
-        public Color GetColor(string name) => values.TryGetValue(name, out var v) ? (Color)v : default;
     }
 
     public class SkinnedMeshRenderer : Component
