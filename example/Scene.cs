@@ -219,7 +219,8 @@ namespace Example
         static void BuildStage(StageObjectManager stage)
         {
             stage.EXPObject_RandomRange = 20; stage.PlayerDeadEXP_RandomRange = 3;
-            stage.ObjectPosition = Child(stage.gameObject, "ObjectPosition");
+            // The pickups lie north of the spot where a new character stands before it plays.
+            stage.ObjectPosition = Child(stage.gameObject, "ObjectPosition", new Vector3(0, 0, 30));
             stage.ObjectPosition.SetActive(false);
             int count = 0;
             GameObject Parent(string name, int n, int type, int reward)
