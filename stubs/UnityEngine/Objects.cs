@@ -115,7 +115,6 @@ namespace UnityEngine
     public sealed class Coroutine
     {
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal MonoBehaviour owner;
         internal float waitUntil;
         internal Coroutine waitFor;
         internal int lastFrame = -1;
@@ -128,7 +127,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            var co = new Coroutine { owner = this };
+            var co = new Coroutine();
             if (routine == null) { co.done = true; return co; }
             co.stack.Push(routine);
             coroutines.Add(co);
