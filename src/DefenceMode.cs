@@ -382,7 +382,7 @@ public class DefenceMode : MonoBehaviour
     public IEnumerator GameOver_All_C()
     {
         if (Room_Property.Instance.GameEnd_Did) yield return null;
-        if (Reward_Done) yield return null;
+        if (Reward_Done) yield break;
         Room_Property.Instance.GameEnd_Did = true;
         // GameClear also checks Reward_Done and returns early once it is set.
         Reward_Done = true;
@@ -430,7 +430,7 @@ public class DefenceMode : MonoBehaviour
         if (Room_Property.Instance.GameEnd_Did) yield return null;
         Room_Property.Instance.GameEnd_Did = true;
 
-        if (Reward_Done) yield return null;
+        if (Reward_Done) yield break;
         Reward_Done = true;
         Rewards.Instance.Give_GameCoin(dayz * GamebalanceManager.Instance.Reward_DefenceMode_Day);
         Massage.Instance.Do_CenterMassage_Up("M_GameOver", Color.red);

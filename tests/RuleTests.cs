@@ -104,6 +104,9 @@ public class RuleTests : GameTest
         Assert.Equal("Rewards Coin: 550", UI_HUDCombat.Instance.Bottom_GameOver_T.text);
         Assert.Equal(gold + 550, ES2.Load<int>("Gold"));
         Assert.False(PhotonNetwork.room.IsOpen);
+        defence.GameOver_One();
+        Do("wait 0.1");
+        Assert.Equal(gold + 550, ES2.Load<int>("Gold"));
     }
 
     [Fact]
