@@ -1,5 +1,6 @@
 // The start: plays Unity's part. It registers the scene "combat" and the prefabs, loads "combat" and runs
-// about 30 frames a second in real time, taking the player's typed lines from standard input.
+// about 30 frames a second in real time, taking the player's typed lines from standard input. It ends
+// after the frame in which the game called Application.Quit.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -32,12 +33,16 @@ namespace Example
             }) { IsBackground = true }.Start();
             while (true)
             {
-                if (lines.TryTake(out var line))
+                if (!EngineDriver.QuitCalled && lines.TryTake(out var line))
                 {
                     Console.WriteLine("> " + line);
                     if (!Run(line)) break;
                 }
-                else Frame();
+                else
+                {
+                    Frame();
+                    if (EngineDriver.QuitCalled) break;
+                }
             }
         }
 
@@ -77,6 +82,7 @@ namespace Example
                     case "wait": Wait(Number(words[1])); break;
                     case "click": Click(words[1], words.Length > 2 ? words[2] : null); break;
                     case "type": Type(words[1], words.Length > 2 ? words[2] : ""); break;
+                    case "set": Set(words[1], words[2]); break;
                     case "key":
                         var key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1]);
                         EngineDriver.SetKey(key, true);
@@ -97,16 +103,21 @@ namespace Example
 
         static float Number(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
-        /// <summary>The scene's first component of the type with this name.</summary>
-        public static Component Find(string typeName) =>
-            EngineDriver.Objects.SelectMany(o => o.GetComponents<Component>()).FirstOrDefault(c => c.GetType().Name == typeName)
-            ?? throw new ArgumentException("no " + typeName + " in the scene");
+        /// <summary>
+        /// The scene's first component of the type with this name; else, on the object of this name, the
+        /// component that has the member.
+        /// </summary>
+        public static Component Find(string name, string member = null) =>
+            EngineDriver.Objects.SelectMany(o => o.GetComponents<Component>()).FirstOrDefault(c => c.GetType().Name == name)
+            ?? EngineDriver.Objects.Where(o => o.name == name).SelectMany(o => o.GetComponents<Component>())
+                   .FirstOrDefault(c => member != null && c.GetType().GetMember(member, BindingFlags.Instance | BindingFlags.Public).Length > 0)
+            ?? throw new ArgumentException("no " + name + " in the scene");
 
         /// <summary>What a button does: calls the public method on the scene's component of that type.</summary>
         public static void Click(string target, string arg)
         {
             var parts = target.Split('.');
-            var c = Find(parts[0]);
+            var c = Find(parts[0], parts[1]);
             var m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(x => x.Name == parts[1] && x.GetParameters().Length == (arg == null ? 0 : 1))
                     ?? throw new ArgumentException(parts[0] + " has no button " + parts[1]);
             object[] args = arg == null ? null : new[] { Convert(arg, m.GetParameters()[0].ParameterType) };
@@ -126,15 +137,27 @@ namespace Example
             return s;
         }
 
-        /// <summary>Types into the UILabel or UIInput that the field holds.</summary>
+        /// <summary>Types into the UILabel or UIInput that the field holds, or moves its bar or slider to the value (0 to 1).</summary>
         public static void Type(string target, string text)
         {
             var parts = target.Split('.');
-            var c = Find(parts[0]);
+            var c = Find(parts[0], parts[1]);
             var value = c.GetType().GetField(parts[1])?.GetValue(c) ?? throw new ArgumentException(parts[0] + " has no field " + parts[1]);
             if (value is UILabel label) label.text = text;
             else if (value is UIInput input) input.value = text;
-            else throw new ArgumentException(target + " is not a text field");
+            else if (value is UIScrollBar bar) bar.value = Math.Clamp(Number(text), 0f, 1f);
+            else if (value is UISlider slider) slider.value = Math.Clamp(Number(text), 0f, 1f);
+            else throw new ArgumentException(target + " is not a text field, bar or slider");
+        }
+
+        /// <summary>The inspector's part: points an object field at the active object of that name.</summary>
+        public static void Set(string target, string objectName)
+        {
+            var parts = target.Split('.');
+            var c = Find(parts[0], parts[1]);
+            var field = c.GetType().GetField(parts[1]) ?? throw new ArgumentException(parts[0] + " has no field " + parts[1]);
+            var o = EngineDriver.Objects.FirstOrDefault(x => x.name == objectName && x.activeInHierarchy) ?? throw new ArgumentException("no active " + objectName + " in the scene");
+            field.SetValue(c, field.FieldType == typeof(GameObject) ? o : (object)(o.GetComponent(field.FieldType) ?? throw new ArgumentException(objectName + " has no " + field.FieldType.Name)));
         }
 
         /// <summary>Drags a finger across the look area: began, moved in steps, ended.</summary>

@@ -229,7 +229,7 @@ namespace Example
                 for (int i = 0; i < n; i++)
                 {
                     var item = Child(parent, name.Replace("_Parent", "") + "_" + i);
-                    var col = item.AddComponent<Collider>(); col.isTrigger = true; col.radius = 1.5f;
+                    var col = item.AddComponent<Collider>(); col.isTrigger = true; col.radius = 0.5f;
                     var so = item.AddComponent<StageObject>(); so.Type = type; so.RewardValue = reward; so.ResponTime_Set = 5;
                     count++;
                 }

@@ -115,6 +115,8 @@ public abstract class GameTest : IDisposable
 
         public void Type(params string[] lines) { foreach (var l in lines) process.StandardInput.WriteLine(l); }
         public string Output { get { lock (output) return output.ToString(); } }
+        /// <summary>Whether the copy's process ended by itself, with exit code 0, within the seconds.</summary>
+        public bool Ended(int seconds) => process.WaitForExit(seconds * 1000) && process.ExitCode == 0;
 
         /// <summary>Waits until the copy has printed the text after the mark; the output from the mark on.</summary>
         public bool Saw(string text, int seconds = 60, int from = 0)

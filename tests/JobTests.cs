@@ -195,15 +195,13 @@ public class JobTests : GameTest
     public void Job13_SettingsAreSavedAndApplied()
     {
         Start();
-        Sound.Instance.BGM_Bar.value = 0.3f;
-        Do("click Sound.Change_BGM");
+        Do("type Sound.BGM_Bar 0.3", "click Sound.Change_BGM");
         Assert.Equal("30", Sound.Instance.BGM_T.text);
+        Assert.Equal(0.3f, ES2.Load<float>("BGM_Volumn"));
         Assert.Equal(0.8f * 0.3f, SoundManager.Instance.BGM.volume, 3);
-        Sound.Instance.SoundFX_Bar.value = 0.1f;
-        Do("click Sound.Change_SoundFX");
+        Do("type Sound.SoundFX_Bar 0.1", "click Sound.Change_SoundFX");
         Assert.Equal(0.08f, SoundManager.Instance.Attack.volume, 3);
-        UserSingleton.Instance.ControlSensitive_Bar.value = 0.6f;
-        Do("click UserSingleton.Change_ControlSensitive", "click UserSingleton.OutLine_On", "click UI_HUDCombat.Button_ChatWindow", "click UI_HUDCombat.Button_DebugWindow");
+        Do("type UserSingleton.ControlSensitive_Bar 0.6", "click UserSingleton.Change_ControlSensitive", "click UserSingleton.OutLine_On", "click UI_HUDCombat.Button_ChatWindow", "click UI_HUDCombat.Button_DebugWindow");
         Assert.Equal("60", UserSingleton.Instance.ControlSensitive_T.text);
         Assert.Equal(0.6f, ES2.Load<float>("RotationSpeed_Option"));
         Assert.True(ES2.Load<bool>("OutLine_On"));
@@ -319,11 +317,11 @@ public class JobTests : GameTest
     {
         Start();
         var icons = UI_OutGame.Instance.WeaponInven_Icon;
-        icons[6].Select_Weapon();
+        Do("click WeaponInven_Icon_6.Select_Weapon");
         Assert.Equal(6, ES2.Load<int>("Equip_4"));
         Assert.True(icons[6].Select.activeSelf);
         Assert.Equal("Weapon_6", UI_OutGame.Instance.WeaponInfo_Image.spriteName);
-        icons[5].Select_Weapon();
+        Do("click WeaponInven_Icon_5.Select_Weapon");
         Assert.True(icons[5].Lock.activeSelf);
         Assert.False(icons[6].Select.activeSelf);
         Assert.Equal(1, ES2.Load<int>("Equip_1"));
@@ -332,10 +330,12 @@ public class JobTests : GameTest
     [Fact]
     public void Job22_ExitAsksThenQuits()
     {
-        Start();
-        Do("click UI_HUDCombat.Button_Quit");
-        Assert.True(UI_HUDCombat.Instance.AppQuit.activeSelf);
-        Assert.Contains("[Application] Quit", Printed("click UI_HUDCombat.Button_AppQuit"));
+        using var copy = new Copy(Port, "Quitter");
+        copy.Type("wait 3", "click UI_HUDCombat.Button_Quit");
+        Assert.Contains("object UI_HUDCombat/AppQuit", copy.Show("AppQuit"));
+        copy.Type("click UI_HUDCombat.Button_AppQuit", "show");
+        Assert.True(copy.Ended(30));
+        Assert.DoesNotContain("> show", copy.Output.Substring(copy.Output.IndexOf("[Application] Quit")));
     }
 
     [Fact]
@@ -355,7 +355,8 @@ public class JobTests : GameTest
         Do("click UI_HUDCombat.Do_PlayDirect", "wait 0.2");
         var me = PlayerController_Z.Instance;
         var npc = DefenceMode.Instance.GetComponentInChildrenNamed("Zombie_NPC").GetComponent<Zombie_NPC_DefeceMode>();
-        npc.Player_Ob = me.gameObject;
+        Do("set Zombie_NPC_DefeceMode.Player_Ob Tester");
+        Assert.Same(me.gameObject, npc.Player_Ob);
         int hp = me.CurHP;
         Assert.True(Until(() => me.CurHP < hp, 30));
         Assert.True(Vector3.Distance(npc.transform.position, me.transform.position) <= npc.AttackDist + 0.5f);

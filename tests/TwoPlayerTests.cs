@@ -120,6 +120,7 @@ public class TwoPlayerTests : GameTest
             Assert.True(Math.Abs(F(drops.Groups[2].Value) - F(dead.Groups[5].Value)) < 1 && Math.Abs(F(drops.Groups[4].Value) - F(dead.Groups[7].Value)) < 1);
             Assert.True(Screen(a, "UserList_Sort_T", "[7AFF7B]#1. Alice (", 5));
             Assert.Matches(@"character Alice None hp (\d+)/\1 at", a.Show("character"));
+            Assert.DoesNotContain("Exception", a.Output);
         }
     }
 }

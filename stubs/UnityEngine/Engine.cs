@@ -19,6 +19,8 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         internal static string pendingScene;
         internal static string activeScene = "";
+        /// <summary>Set by Application.Quit.</summary>
+        internal static bool quit;
         /// <summary>Outside code run once a frame before the scripts' Update (PUN's message dispatch).</summary>
         internal static event Action BeforeUpdate;
         /// <summary>Outside code run once a frame after LateUpdate (PUN's serialization, ad content).</summary>
@@ -327,7 +329,7 @@ namespace UnityEngine
 
     /// <summary>
     /// Drives the stand-in engine from the example and the tests (not Unity API): register scenes and
-    /// prefabs, load a scene, run frames, hold keys and touches.
+    /// prefabs, load a scene, run frames, hold keys and touches, see whether the app quit.
     /// </summary>
     public static class EngineDriver
     {
@@ -344,6 +346,8 @@ namespace UnityEngine
         public static void Frame(float deltaTime) => Engine.Frame(deltaTime);
         public static void SetKey(KeyCode key, bool down) { if (down) Input.keys.Add(key); else Input.keys.Remove(key); }
         public static void SetTouches(params Touch[] touches) => Input.touchList = touches;
+        /// <summary>True once Application.Quit was called: the player ends after that frame.</summary>
+        public static bool QuitCalled => Engine.quit;
         /// <summary>The scene's live objects, in creation order.</summary>
         public static IReadOnlyList<GameObject> Objects => Engine.objects.Where(o => !o.destroyed).ToList();
     }

@@ -80,7 +80,10 @@ namespace UnityEngine
         }
 
         static HashSet<(Collider, Collider)> overlapping = new HashSet<(Collider, Collider)>();
-        /// <summary>Sends OnTriggerEnter and OnTriggerExit to both objects when a trigger starts or stops touching another collider.</summary>
+        /// <summary>
+        /// Sends OnTriggerEnter and OnTriggerExit to both objects when a trigger starts or stops touching
+        /// another collider. Two triggers send each other nothing, as in Unity where neither has a Rigidbody.
+        /// </summary>
         internal static void Triggers()
         {
             var all = Live().ToList();
@@ -88,8 +91,7 @@ namespace UnityEngine
             foreach (var a in all.Where(c => c.isTrigger))
                 foreach (var b in all)
                 {
-                    if (a == b || a.transform.root == b.transform.root) continue;
-                    if (b.isTrigger && now.Contains((b, a))) continue;
+                    if (a == b || b.isTrigger || a.transform.root == b.transform.root) continue;
                     float r = a.Radius + b.Radius;
                     if ((a.Center - b.Center).magnitude <= r) now.Add((a, b));
                 }

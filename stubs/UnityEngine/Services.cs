@@ -19,7 +19,7 @@ namespace UnityEngine
         public static string version = "1.0";
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static void OpenURL(string url) => Console.WriteLine("[Application] OpenURL " + url);
-        public static void Quit() => Console.WriteLine("[Application] Quit");
+        public static void Quit() { Console.WriteLine("[Application] Quit"); Engine.quit = true; }
         /// <summary>The machine's UI culture; English where none fits.</summary>
         public static SystemLanguage systemLanguage
         {
