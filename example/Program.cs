@@ -178,7 +178,7 @@ namespace Example
 
         static string Path(GameObject o) => o.transform.parent == null ? o.name : Path(o.transform.parent.gameObject) + "/" + o.name;
 
-        /// <summary>Prints the screen: active labels with text, active objects whose name holds the text, the characters.</summary>
+        /// <summary>Prints the screen: active labels with text, chat lines, the OnGUI labels, active objects whose name holds the text, the characters.</summary>
         public static void Show(string filter)
         {
             var live = EngineDriver.Objects.Where(o => o.activeInHierarchy).ToList();
@@ -190,6 +190,7 @@ namespace Example
             }
             foreach (var list in live.Select(o => o.GetComponent<UITextList>()).Where(l => l != null))
                 foreach (var line in list.lines) Console.WriteLine("chat " + line);
+            foreach (var label in EngineDriver.GuiLabels) Console.WriteLine("gui " + label);
             if (filter != null)
                 foreach (var o in live.Where(o => o.name.Contains(filter)))
                     Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "object {0} at ({1:0.00}, {2:0.00}, {3:0.00})", Path(o), o.transform.position.x, o.transform.position.y, o.transform.position.z));

@@ -214,6 +214,11 @@ namespace Example
             var version = Make<VersionChecker>(); version.url = StoreUrl; Fill(version);
 
             BuildDefence(room);
+
+            // The dead floor lies east of the centre, away from start points, pickups and monster paths.
+            var deadFloor = Child(null, "DeadFloor", new Vector3(60, 0, 0));
+            var floor = deadFloor.AddComponent<Collider>(); floor.isTrigger = true; floor.radius = 3;
+            deadFloor.AddComponent<DeadFloor>();
         }
 
         static void BuildStage(StageObjectManager stage)
@@ -268,7 +273,7 @@ namespace Example
                 m.SetActive(false);
                 View(m);
                 m.GetComponent<PhotonView>().ObservedComponents.Add(m.transform);
-                m.AddComponent<CharacterController>();
+                Controller(m, 2f);
                 var monster = m.AddComponent<Monster>();
                 monster.nvAgent = m.AddComponent<NavMeshAgent>();
                 monster.nvAgent.speed = 3;
@@ -277,7 +282,7 @@ namespace Example
                 monster.CharacterPreFabs = model;
                 monster.Animator = model.GetComponent<Animator>();
                 monster.Character_Model = model.transform.Find("Model").gameObject;
-                monster.BoxCollider = Hitbox(m, "BoxCollider", "Body", 1.2f, 0.6f);
+                monster.BoxCollider = Hitbox(m, "BoxCollider", "Body", 1f, 0.6f, 2.4f);
                 monster.HeadCollider = Hitbox(m, "HeadCollider", "Head", 2.2f, 0.3f);
                 monster.RecommandCollider = Child(m, "RecommandCollider");
                 monster.RecommandCollider.SetActive(false);
@@ -291,7 +296,7 @@ namespace Example
 
             var npcObject = Child(defence.gameObject, "Zombie_NPC", new Vector3(20, 0, 20));
             var npc = npcObject.AddComponent<Zombie_NPC_DefeceMode>();
-            npc.Controller = npcObject.AddComponent<CharacterController>();
+            npc.Controller = Controller(npcObject, 2f);
             npc.nvAgent = npcObject.AddComponent<NavMeshAgent>();
             npc.nvAgent.speed = 3;
             npc.TraceDist = 20; npc.AttackDist = 2; npc.Gravity = 0.5f; npc.CurHP = npc.MaxHP = 100; npc.AttackPower = 10; npc.DamageColorChangeTime_Set = 0.3f;
@@ -299,7 +304,7 @@ namespace Example
             npc.Animator = npc.CharacterPreFabs.GetComponent<Animator>();
             npc.Character_Model = npc.CharacterPreFabs.transform.Find("Model").gameObject;
             npc.HeadCollider = Hitbox(npcObject, "HeadCollider", "Head", 2.2f, 0.3f);
-            npc.BodyCollider = Hitbox(npcObject, "BodyCollider", "Body", 1.2f, 0.6f);
+            npc.BodyCollider = Hitbox(npcObject, "BodyCollider", "Body", 1f, 0.6f, 2.4f);
             Fill(npc, "Player_Ob");
             made[typeof(Zombie_NPC_DefeceMode)] = npc;
 
@@ -314,11 +319,26 @@ namespace Example
             Fill(room);
         }
 
-        static GameObject Hitbox(GameObject owner, string name, string tag, float height, float radius)
+        /// <summary>
+        /// A controller from the feet up to the height, inside the body hitbox, so that a ray from outside meets the
+        /// hitbox first. A character's reaches above its camera (2.3), so its own rays start inside it.
+        /// </summary>
+        static CharacterController Controller(GameObject owner, float height)
         {
-            var go = Child(owner, name, new Vector3(0, height, 0));
+            var controller = owner.AddComponent<CharacterController>();
+            controller.height = height;
+            controller.center = new Vector3(0, height / 2, 0);
+            return controller;
+        }
+
+        /// <summary>A hit collider at that height: a sphere, or an upright capsule of the length given.</summary>
+        static GameObject Hitbox(GameObject owner, string name, string tag, float y, float radius, float length = 0)
+        {
+            var go = Child(owner, name, new Vector3(0, y, 0));
             go.tag = tag;
-            go.AddComponent<Collider>().radius = radius;
+            if (length > 0) go.AddComponent<CapsuleCollider>().height = length;
+            else go.AddComponent<Collider>();
+            go.GetComponent<Collider>().radius = radius;
             return go;
         }
 
@@ -360,13 +380,13 @@ namespace Example
         {
             var root = new GameObject("Character");
             root.AddComponent<PhotonView>().ObservedComponents.Add(root.transform);
-            var controller = root.AddComponent<CharacterController>();
+            var controller = Controller(root, 2.4f);
             var pc = root.AddComponent<PlayerController_Z>();
             pc.Controller = controller;
             pc.MuzzleTimeSetting = 0.1f; pc.RunSpeedSetting = 1; pc.JumpTime_Set = 0.5f; pc.JumpDistance_Set = 1; pc.DamageColorChangeTime_Set = 0.3f;
             pc.DamageDecalTime = 0.5f; pc.AssistTime_Set = 10; pc.DeadingTime = 3; pc.Hit_Text_Time_Set = 1;
             pc.HeadCollider = Hitbox(root, "HeadCollider", "Head", 2.6f, 0.3f);
-            pc.BodyCollider = Hitbox(root, "BodyCollider", "Body", 1.6f, 0.8f);
+            pc.BodyCollider = Hitbox(root, "BodyCollider", "Body", 1.2f, 0.6f, 2.6f);
             pc.MeleeCollider = Child(root, "MeleeCollider", new Vector3(0, 2, 1));
             pc.MeleeCollider.layer = LayerMask.NameToLayer("MeleeAttackCollider");
             var melee = pc.MeleeCollider.AddComponent<Collider>(); melee.isTrigger = true; melee.radius = 1;

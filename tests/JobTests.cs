@@ -23,7 +23,12 @@ public class JobTests : GameTest
     [Fact]
     public void Job01_StartReachesTheLobbyWithOwnCharacter()
     {
-        Start();
+        ES2.Save("Tester", "PlayerName");
+        EngineDriver.LoadScene("combat");
+        Program.Frame();
+        Assert.Contains("gui ConnectingToMasterserver", Printed("show"));
+        Assert.True(Until(() => PlayerController_Z.Instance != null && PlayerController_Z.Instance.Step_InPlayer >= 1 && PhotonNetwork.inRoom));
+        Assert.Contains("gui Joined", Printed("show"));
         var log = UI_OutGame.Instance.ServerLog.text;
         Assert.Contains("OnPhotonRandomJoinFailed", log);
         Assert.Contains("OnJoinedRoom", log);

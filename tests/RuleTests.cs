@@ -141,4 +141,29 @@ public class RuleTests : GameTest
         Assert.Equal(130, ES2.Load<int>("Gold"));
         Assert.True(Until(() => !PhotonNetwork.room.IsOpen && (bool)PhotonNetwork.room.CustomProperties["r_gameend"], 8));
     }
+
+    [Fact]
+    public void DeadFloorEndsTheDefenceRoundAndIgnoresAllButCharacters()
+    {
+        Start();
+        Do("click UI_HUDCombat.Join_Defence_Room");
+        Assert.True(Until(() => InRoomOf("defence")));
+        Do("click UI_HUDCombat.Do_PlayDirect", "wait 0.2");
+        Do(Enumerable.Repeat("click Tutorial.Press_TutorialButton", 4).ToArray());
+        var floor = Find<DeadFloor>().transform.position;
+        var npc = DefenceMode.Instance.GetComponentInChildrenNamed("Zombie_NPC").GetComponent<Zombie_NPC_DefeceMode>();
+        npc.transform.position = floor;
+        Assert.DoesNotContain("Exception", Printed("wait 0.2"));
+        Assert.Equal(npc.MaxHP, npc.CurHP);
+
+        var me = PlayerController_Z.Instance;
+        Vector3 p = me.transform.position;
+        double turn = (System.Math.Atan2(floor.x - p.x, floor.z - p.z) * 180 / System.Math.PI - me.transform.eulerAngles.y + 540) % 360 - 180;
+        float distance = Vector3.Distance(p, floor);
+        Do("drag " + (int)System.Math.Round(turn * 12) + " 0", "key W " + ((distance + 2) / 6).ToString(System.Globalization.CultureInfo.InvariantCulture));
+        Assert.Equal(0, me.CurHP);
+        Assert.Equal("M_GameOver", Massage.Instance.CenterMassage_Normal.text);
+        Assert.True(Until(() => UI_HUDCombat.Instance.GameOver_Ob.activeSelf, 10));
+        Assert.StartsWith("GET GOLD : ", UI_HUDCombat.Instance.Bottom_GameOver_T.text);
+    }
 }

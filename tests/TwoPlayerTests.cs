@@ -68,6 +68,22 @@ public class TwoPlayerTests : GameTest
         c.Show();
     }
 
+    /// <summary>Walks the copy's player across a point: up to it, then on through it from close by.</summary>
+    static void WalkThrough(Copy c, float x, float z)
+    {
+        float d = Face(c, x, z);
+        if (d > 2) c.Type("key W " + ((d - 2) / 6).ToString(CultureInfo.InvariantCulture));
+        d = Face(c, x, z);
+        c.Type("key W " + ((d + 1) / 6).ToString(CultureInfo.InvariantCulture));
+    }
+
+    /// <summary>Neither copy printed an exception since the marks, taken once both play.</summary>
+    static void NoException(Copy a, int fromA, Copy b, int fromB)
+    {
+        Assert.DoesNotContain("Exception", a.Output.Substring(fromA));
+        Assert.DoesNotContain("Exception", b.Output.Substring(fromB));
+    }
+
     [Fact]
     public void Job06_TeamBattleIsWonByKills()
     {
@@ -75,6 +91,7 @@ public class TwoPlayerTests : GameTest
         using (a) using (b)
         {
             Assert.True(Screen(a, "Massage", "M_GameStart", 40));
+            int markA = a.Output.Length, markB = b.Output.Length;
             for (int i = 0; i < 40 && !a.Show("Reward_GameOver_T").Contains("GET GOLD"); i++) Attack(a, "Bob", false);
             Assert.Contains("UI_HUDCombat/KillCount: 3", a.Show());
             Assert.Contains("UI_HUDCombat/DeadCount: 3", b.Show());
@@ -82,6 +99,7 @@ public class TwoPlayerTests : GameTest
             Assert.True(Screen(a, "Confirm_GameEnd", "object UI_HUDCombat/Confirm_GameEnd", 10));
             Assert.Equal(100, Saved(a, "Gold"));
             Assert.Equal(30, Saved(b, "Gold"));
+            NoException(a, markA, b, markB);
         }
     }
 
@@ -96,9 +114,11 @@ public class TwoPlayerTests : GameTest
         {
             Assert.True(Screen(a, "Massage", "M_GameStart", 40));
             Assert.True(Screen(b, "", "Alice is to be zombie", 15));
+            int markA = a.Output.Length, markB = b.Output.Length;
             for (int i = 0; i < 80 && !a.Show("Top_GameOver_T").Contains("M_ZombieWin"); i++) Attack(a, "Bob", true);
             Assert.True(Screen(b, "", "Bob is to be zombie", 5));
             Assert.True(Screen(a, "Bottom_GameOver_T", "GET GOLD : 100", 10));
+            NoException(a, markA, b, markB);
         }
     }
 
@@ -114,13 +134,41 @@ public class TwoPlayerTests : GameTest
             var shown = pickupsA.Keys.Intersect(pickupsB.Keys).ToList();
             Assert.True(shown.Count >= 5);
             Assert.All(shown, name => Assert.Equal(pickupsA[name], pickupsB[name]));
+            int markA = a.Output.Length, markB = b.Output.Length;
+
+            // The master's own orbs float at y = 2; walking under one collects it on both copies.
+            var me = Character.Matches(a.Show("character")).Cast<Match>().First(m => m.Groups[9].Success);
+            var orb = Thing.Matches(a.Show("EXP_")).Cast<Match>().Where(m => m.Groups[1].Value.Contains("/EXP_Parent/") && F(m.Groups[3].Value) == 2)
+                .OrderBy(m => Math.Abs(F(m.Groups[2].Value) - F(me.Groups[5].Value)) + Math.Abs(F(m.Groups[4].Value) - F(me.Groups[7].Value))).First();
+            WalkThrough(a, F(orb.Groups[2].Value), F(orb.Groups[4].Value));
+            Assert.DoesNotContain(orb.Groups[1].Value + " at", a.Show("EXP_"));
+            Assert.DoesNotContain(orb.Groups[1].Value + " at", b.Show("EXP_"));
+
             for (int i = 0; i < 80 && !b.Show("Distance_KillMe").Contains("Distance_KillMe: "); i++) Attack(a, "Bob", true);
             var dead = Character.Matches(b.Show("character")).Cast<Match>().First(m => m.Groups[9].Success);
             var drops = Thing.Matches(a.Show("PlayerDeadEXP_Parent")).Cast<Match>().First();
             Assert.True(Math.Abs(F(drops.Groups[2].Value) - F(dead.Groups[5].Value)) < 1 && Math.Abs(F(drops.Groups[4].Value) - F(dead.Groups[7].Value)) < 1);
             Assert.True(Screen(a, "UserList_Sort_T", "[7AFF7B]#1. Alice (", 5));
             Assert.Matches(@"character Alice None hp (\d+)/\1 at", a.Show("character"));
-            Assert.DoesNotContain("Exception", a.Output);
+            NoException(a, markA, b, markB);
+        }
+    }
+
+    [Fact]
+    public void Job25_DeadFloorKillsWhoWalksOntoIt()
+    {
+        var (a, b) = Pair("Join_HvsH_Room", "teambattle");
+        using (a) using (b)
+        {
+            Assert.True(Screen(a, "Massage", "M_GameStart", 40));
+            float d = Face(b, 60, 0);
+            b.Type("key W " + ((d + 2) / 6).ToString(CultureInfo.InvariantCulture));
+            Assert.Matches(@"character Bob .*? hp 0/", b.Show("character"));
+            Assert.True(Screen(b, "Massage", "M_GameOver", 5));
+            Assert.Matches(@"character Alice .*? hp (\d+)/\1 at", a.Show("character"));
+            var until = DateTime.Now.AddSeconds(8);
+            while (DateTime.Now < until && !Regex.IsMatch(b.Show("character"), @"character Bob .*? hp (\d+)/\1 at .*\(you\)")) Thread.Sleep(300);
+            Assert.Matches(@"character Bob .*? hp (\d+)/\1 at .*\(you\)", b.Show("character"));
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's player loop: it keeps the scene's objects, wakes them (Awake, OnEnable) once they
-// are complete, and runs each frame Start, Update, coroutines, engine parts, LateUpdate and trigger
+// are complete, and runs each frame Start, Update, coroutines, engine parts, LateUpdate, OnGUI and trigger
 // events, then destroys and loads scenes at the end of the frame. An exception from a script is printed
 // and the frame goes on. EngineDriver is for the example and the tests only; it is not Unity API.
 using System;
@@ -289,6 +289,9 @@ namespace UnityEngine
             }
             foreach (var s in scripts)
                 if (s.Active && s.started) Call(s, "LateUpdate");
+            GUILayout.labels.Clear();
+            foreach (var s in scripts)
+                if (s.Active && s.started) Call(s, "OnGUI");
             Physics.Triggers();
             AfterLateUpdate?.Invoke();
             EndOfFrame();
@@ -348,6 +351,8 @@ namespace UnityEngine
         public static void SetTouches(params Touch[] touches) => Input.touchList = touches;
         /// <summary>True once Application.Quit was called: the player ends after that frame.</summary>
         public static bool QuitCalled => Engine.quit;
+        /// <summary>The labels OnGUI drew in the last frame.</summary>
+        public static IReadOnlyList<string> GuiLabels => GUILayout.labels.ToList();
         /// <summary>The scene's live objects, in creation order.</summary>
         public static IReadOnlyList<GameObject> Objects => Engine.objects.Where(o => !o.destroyed).ToList();
     }

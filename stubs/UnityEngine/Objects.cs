@@ -196,7 +196,7 @@ namespace UnityEngine
         }
 
         Quaternion ParentRotation => parentT == null ? Quaternion.identity : parentT.rotation;
-        Vector3 LossyScale => parentT == null ? localScale : new Vector3(localScale.x * parentT.LossyScale.x, localScale.y * parentT.LossyScale.y, localScale.z * parentT.LossyScale.z);
+        internal Vector3 LossyScale => parentT == null ? localScale : new Vector3(localScale.x * parentT.LossyScale.x, localScale.y * parentT.LossyScale.y, localScale.z * parentT.LossyScale.z);
 
         public Vector3 position
         {

@@ -1,5 +1,5 @@
-// Stand-in for Unity's engine parts the scripts call: Time, Input, Physics with sphere colliders,
-// CharacterController, NavMeshAgent, Animator with clip events, Camera, audio, lights and renderers.
+// Stand-in for Unity's engine parts the scripts call: Time, Input, Physics with sphere and upright capsule
+// colliders, CharacterController, NavMeshAgent, Animator with clip events, Camera, audio, lights and renderers.
 // Plain code written from the scripts' calls, not Unity's.
 using System;
 using System.Collections.Generic;
@@ -30,17 +30,35 @@ namespace UnityEngine
         public static Touch[] touches => touchList;
     }
 
-    /// <summary>A sphere of radius around its transform's position.</summary>
+    /// <summary>A sphere of radius around its transform's position; its size follows its world scale.</summary>
     public class Collider : Component
     {
         public float radius = 0.5f;
         public bool isTrigger;
         public bool enabled = true;
-        internal Vector3 Center => transform.position;
-        internal float Radius => radius * Math.Abs(transform.localScale.x);
+        internal float Scale => Math.Abs(transform.LossyScale.x);
+        internal float Radius => radius * Scale;
+        /// <summary>The upright axis the shape is round about, in world space, low end first: a point for a sphere.</summary>
+        internal virtual (Vector3, Vector3) Axis => (transform.position, transform.position);
     }
 
-    public class CharacterController : Collider
+    /// <summary>An upright capsule: height and radius around center.</summary>
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center;
+        public float height = 2f;
+        internal override (Vector3, Vector3) Axis
+        {
+            get
+            {
+                Vector3 c = transform.position + center * Scale, half = Vector3.up * Math.Max(0f, height * Scale / 2f - Radius);
+                return (c - half, c + half);
+            }
+        }
+    }
+
+    /// <summary>An upright capsule, as Unity's (center, height, radius).</summary>
+    public class CharacterController : CapsuleCollider
     {
         public bool isGrounded { get; private set; }
         /// <summary>Moves by motion; the ground (y = 0) stops it and sets isGrounded.</summary>
@@ -67,16 +85,43 @@ namespace UnityEngine
             foreach (var c in Live())
             {
                 if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
-                Vector3 oc = c.Center - origin;
-                float t = Vector3.Dot(oc, d), r = c.Radius;
-                float dist2 = Vector3.Dot(oc, oc) - t * t;
-                if (dist2 > r * r || Vector3.Dot(oc, oc) <= r * r) continue;
-                float t0 = t - (float)Math.Sqrt(r * r - dist2);
+                float t0 = Entry(c, origin, d);
                 if (t0 < 0 || t0 > maxDistance || t0 >= best) continue;
                 best = t0;
                 hit = new RaycastHit { collider = c, distance = t0, point = origin + d * t0 };
             }
             return hit.collider != null;
+        }
+
+        /// <summary>How far along the ray (d of length 1) it enters the collider; -1 where it misses it or starts inside.</summary>
+        static float Entry(Collider c, Vector3 o, Vector3 d)
+        {
+            var (low, high) = c.Axis;
+            float r = c.Radius, best = -1;
+            if ((o - new Vector3(low.x, Math.Clamp(o.y, low.y, high.y), low.z)).magnitude <= r) return -1;
+            foreach (var end in new[] { low, high })
+            {
+                Vector3 oe = end - o;
+                float t = Vector3.Dot(oe, d), h = r * r - (Vector3.Dot(oe, oe) - t * t);
+                if (h >= 0) best = Nearer(best, t - (float)Math.Sqrt(h));
+            }
+            // the upright side, met in the ground plane
+            float ox = o.x - low.x, oz = o.z - low.z, a = d.x * d.x + d.z * d.z, b = ox * d.x + oz * d.z, k = b * b - a * (ox * ox + oz * oz - r * r);
+            if (a > 0 && k >= 0)
+            {
+                float t = (-b - (float)Math.Sqrt(k)) / a, y = o.y + d.y * t;
+                if (y >= low.y && y <= high.y) best = Nearer(best, t);
+            }
+            return best;
+        }
+        static float Nearer(float best, float t) => t >= 0 && (best < 0 || t < best) ? t : best;
+
+        static bool Touching(Collider a, Collider b)
+        {
+            var (al, ah) = a.Axis;
+            var (bl, bh) = b.Axis;
+            float dx = al.x - bl.x, dz = al.z - bl.z, gap = Math.Max(0f, Math.Max(al.y, bl.y) - Math.Min(ah.y, bh.y)), r = a.Radius + b.Radius;
+            return dx * dx + dz * dz + gap * gap <= r * r;
         }
 
         static HashSet<(Collider, Collider)> overlapping = new HashSet<(Collider, Collider)>();
@@ -92,8 +137,7 @@ namespace UnityEngine
                 foreach (var b in all)
                 {
                     if (a == b || b.isTrigger || a.transform.root == b.transform.root) continue;
-                    float r = a.Radius + b.Radius;
-                    if ((a.Center - b.Center).magnitude <= r) now.Add((a, b));
+                    if (Touching(a, b)) now.Add((a, b));
                 }
             foreach (var p in now.Where(p => !overlapping.Contains(p)).ToList()) Send(p, "OnTriggerEnter");
             foreach (var p in overlapping.Where(p => !now.Contains(p) && !p.Item1.destroyed && !p.Item2.destroyed && p.Item1.gameObject.activeInHierarchy && p.Item2.gameObject.activeInHierarchy).ToList()) Send(p, "OnTriggerExit");

@@ -94,9 +94,11 @@ namespace UnityEngine
         public static string ToJson(object obj) => JsonSerializer.Serialize(obj, obj?.GetType() ?? typeof(object), new JsonSerializerOptions { IncludeFields = true });
     }
 
+    /// <summary>Keeps this frame's labels, for the example's show; draws nothing.</summary>
     public static class GUILayout
     {
-        public static void Label(string text) { }
+        internal static readonly List<string> labels = new List<string>();
+        public static void Label(string text) => labels.Add(text);
     }
 
     public interface ILocalUser { string userName { get; } }
