@@ -68,13 +68,19 @@ public class TwoPlayerTests : GameTest
         c.Show();
     }
 
-    /// <summary>Walks the copy's player across a point: up to it, then on through it from close by.</summary>
+    /// <summary>
+    /// Walks the copy's player across a point: in legs that stop short of it at any speed of 4.5 to 7.5 m/s, each
+    /// aimed anew, then on through it from close by.
+    /// </summary>
     static void WalkThrough(Copy c, float x, float z)
     {
         float d = Face(c, x, z);
-        if (d > 2) c.Type("key W " + ((d - 2) / 6).ToString(CultureInfo.InvariantCulture));
-        d = Face(c, x, z);
-        c.Type("key W " + ((d + 1) / 6).ToString(CultureInfo.InvariantCulture));
+        for (int i = 0; i < 5 && d > 3; i++)
+        {
+            c.Type("key W " + ((d - 1.5) / 7.5).ToString(CultureInfo.InvariantCulture));
+            d = Face(c, x, z);
+        }
+        c.Type("key W " + ((d + 1) / 4.5).ToString(CultureInfo.InvariantCulture));
     }
 
     /// <summary>Neither copy printed an exception since the marks, taken once both play.</summary>
