@@ -41,7 +41,16 @@ public abstract class GameTest : IDisposable
     {
         if (named) ES2.Save("Tester", "PlayerName");
         EngineDriver.LoadScene("combat");
-        Until(() => PlayerController_Z.Instance != null && PlayerController_Z.Instance.Step_InPlayer >= 1 && PhotonNetwork.inRoom);
+        Until(() => OwnCharacterInRoom);
+    }
+
+    protected static bool OwnCharacterInRoom => PlayerController_Z.Instance != null && PlayerController_Z.Instance.Step_InPlayer >= 1 && PhotonNetwork.inRoom;
+
+    /// <summary>The typed drag that turns a player at (x, z) facing that way toward a point (12 pixels of drag a degree).</summary>
+    public static string DragToward(float x, float z, float facing, float toX, float toZ)
+    {
+        double turn = (Math.Atan2(toX - x, toZ - z) * 180 / Math.PI - facing + 540) % 360 - 180;
+        return "drag " + (int)Math.Round(turn * 12) + " 0";
     }
 
     public void Dispose()

@@ -27,7 +27,7 @@ public class JobTests : GameTest
         EngineDriver.LoadScene("combat");
         Program.Frame();
         Assert.Contains("gui ConnectingToMasterserver", Printed("show"));
-        Assert.True(Until(() => PlayerController_Z.Instance != null && PlayerController_Z.Instance.Step_InPlayer >= 1 && PhotonNetwork.inRoom));
+        Assert.True(Until(() => OwnCharacterInRoom));
         Assert.Contains("gui Joined", Printed("show"));
         var log = UI_OutGame.Instance.ServerLog.text;
         Assert.Contains("OnPhotonRandomJoinFailed", log);

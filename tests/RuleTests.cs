@@ -158,9 +158,7 @@ public class RuleTests : GameTest
 
         var me = PlayerController_Z.Instance;
         Vector3 p = me.transform.position;
-        double turn = (System.Math.Atan2(floor.x - p.x, floor.z - p.z) * 180 / System.Math.PI - me.transform.eulerAngles.y + 540) % 360 - 180;
-        float distance = Vector3.Distance(p, floor);
-        Do("drag " + (int)System.Math.Round(turn * 12) + " 0", "key W " + ((distance + 2) / 6).ToString(System.Globalization.CultureInfo.InvariantCulture));
+        Do(DragToward(p.x, p.z, me.transform.eulerAngles.y, floor.x, floor.z), "key W " + ((Vector3.Distance(p, floor) + 2) / 6).ToString(System.Globalization.CultureInfo.InvariantCulture));
         Assert.Equal(0, me.CurHP);
         Assert.Equal("M_GameOver", Massage.Instance.CenterMassage_Normal.text);
         Assert.True(Until(() => UI_HUDCombat.Instance.GameOver_Ob.activeSelf, 10));

@@ -44,14 +44,12 @@ public class TwoPlayerTests : GameTest
         return (a, b);
     }
 
-    /// <summary>Turns the copy's player toward a point (12 pixels of drag a degree) and returns the distance.</summary>
+    /// <summary>Turns the copy's player toward a point and returns the distance.</summary>
     static float Face(Copy c, float x, float z)
     {
         var me = Character.Matches(c.Show("character")).Cast<Match>().First(m => m.Groups[9].Success);
-        float mx = F(me.Groups[5].Value), mz = F(me.Groups[7].Value), facing = F(me.Groups[8].Value);
-        double want = Math.Atan2(x - mx, z - mz) * 180 / Math.PI;
-        double turn = (want - facing + 540) % 360 - 180;
-        c.Type("drag " + (int)Math.Round(turn * 12) + " 0");
+        float mx = F(me.Groups[5].Value), mz = F(me.Groups[7].Value);
+        c.Type(DragToward(mx, mz, F(me.Groups[8].Value), x, z));
         return (float)Math.Sqrt((x - mx) * (x - mx) + (z - mz) * (z - mz));
     }
 
