@@ -179,7 +179,7 @@ namespace Example
             var photon = Make<Photon_Z>(); photon.Version = "1.0"; Fill(photon);
             var room = Make<Room_Property>();
             View(room.gameObject);
-            room.MaxPlayer_Defence = 8; room.MaxPlayer_TeamBattle = 8; room.MaxPlayer_Zombie = 8; room.MaxPlayer_ZombieIO = 10;
+            room.MaxPlayer_Defence = 8; room.MaxPlayer_TeamBattle = 8; room.MaxPlayer_Zombie = 12; room.MaxPlayer_ZombieIO = 10;
             room.GamePlayTime_Set = 120; room.AfterGameEndTime = 6;
             room.Player = new GameObject[100];
 

@@ -381,7 +381,7 @@ public class DefenceMode : MonoBehaviour
     }
     public IEnumerator GameOver_All_C()
     {
-        if (Room_Property.Instance.GameEnd_Did) yield return null;
+        if (Room_Property.Instance.GameEnd_Did) yield break;
         if (Reward_Done) yield break;
         Room_Property.Instance.GameEnd_Did = true;
         // GameClear also checks Reward_Done and returns early once it is set.
@@ -426,8 +426,8 @@ public class DefenceMode : MonoBehaviour
     }
     public IEnumerator GameOver_One_C()
     {
-        if (PlayerController_Z.Instance.Step_InRoom < 3) yield return null;
-        if (Room_Property.Instance.GameEnd_Did) yield return null;
+        if (PlayerController_Z.Instance.Step_InRoom < 3) yield break;
+        if (Room_Property.Instance.GameEnd_Did) yield break;
         Room_Property.Instance.GameEnd_Did = true;
 
         if (Reward_Done) yield break;

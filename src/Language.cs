@@ -134,6 +134,9 @@ public class Language : MonoBehaviour
         {
             Change_UI_English();
         }
+        // Change_UI_English saves "English" for every non-Korean language, so the language shown
+        // is saved again as the choice.
+        ES2.Save(SysLanguage, "Language");
     }
     /// <summary>
     /// Also saves the choice, so the next launch uses it instead of the device language.

@@ -90,7 +90,7 @@ public class Massage : MonoBehaviour {
 		if (CenterMassageTime_Up_Small > 4.7f) {
 			
 			CenterMassage_Up_Small.gameObject.SetActive (true);
-			CenterMassage_Up_Small.gameObject.transform.localPosition += new Vector3 (0f, CenterMassageTime_Up_Range * Time.deltaTime, 0f);
+			CenterMassage_Up_Small.gameObject.transform.localPosition += new Vector3 (0f, CenterMassageTime_Up_Small_Range * Time.deltaTime, 0f);
 			
 		} else if (CenterMassageTime_Up_Small > 0f) {
 			CenterMassage_Up_Small.gameObject.SetActive (true);

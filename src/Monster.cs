@@ -296,7 +296,7 @@ public class Monster : MonoBehaviour {
 
 
 				
-				if(!Player_Ob.GetComponent<PlayerController_Z>().Dead)
+				if(Player_Ob != null && !Player_Ob.GetComponent<PlayerController_Z>().Dead)
 				{
 				Destination= Player_Ob.transform.position;
 				nvAgent.destination=Destination;

@@ -70,18 +70,15 @@ public class Photon_Z : MonoBehaviour
         if(ES2.Load<string>("RoomMakingType") == "ManualCreate")
         {
             UI_OutGame.Instance.ServerLog.text += "\nManualCreate : ManualRoomID " + ES2.Load<string>("ManualRoomID") + "(50)";
-            // Switch back to random matching before the room is created, so the next lobby join
-            // after this one matches randomly.
-            ES2.Save<string>("Random","RoomMakingType");        // 사용 후 랜덤매칭 상태로 셋팅     
+            // MatchMaking_Ini switches back to random matching once the room is joined or its
+            // creation fails, so OnPhotonCreateRoomFailed still sees the manual create.
             CreateRoom(ES2.Load<string>("ManualRoomID"));        
         }
         else if(ES2.Load<string>("RoomMakingType") == "ManualJoin")
         {
             UI_OutGame.Instance.ServerLog.text += "\nManualJoin : ManualRoomID " + ES2.Load<string>("ManualRoomID") + "(55)";
-            // Reset to random matching before the join request is sent, so the manual join is used
-            // only once.
-            ES2.Save<string>("Random","RoomMakingType");        // 사용 후 랜덤매칭 상태로 셋팅
-                    
+            // MatchMaking_Ini switches back to random matching once a room is joined, so
+            // OnPhotonJoinRoomFailed still sees the manual join.
             PhotonNetwork.JoinRoom(ES2.Load<string>("ManualRoomID"));
         }
         else
@@ -158,10 +155,8 @@ public class Photon_Z : MonoBehaviour
         };
         
         int mm;
-        // Only zombieio uses its own player cap. Every other mode, including defence and zombie,
-        // filters on the team battle cap here, so the value can differ from the maxplayer argument
-        // logged above.
-        if(ES2.Load<string>("GameMode") == "zombieio") mm = Room_Property.Instance.MaxPlayer_ZombieIO; else mm = Room_Property.Instance.MaxPlayer_TeamBattle;
+        // Each mode filters on its own player cap, the maxplayer argument, as CreateRoom sets it.
+        if(ES2.Load<string>("GameMode") == "zombieio") mm = Room_Property.Instance.MaxPlayer_ZombieIO; else mm = maxplayer;
         UI_OutGame.Instance.ServerLog.text += "\nJoinRoom_" + value + "_" + string.Format("{0}",mm) + "(156)";        
         // Matches only rooms whose lobby-listed r_mode equals this mode and whose max players
         // equals mm. If none matches, OnPhotonRandomJoinFailed creates a room.

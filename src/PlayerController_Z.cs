@@ -911,7 +911,7 @@ public class PlayerController_Z : MonoBehaviour {
             {
                 WeaponAnimator.SetFloat("Set_TwoHanded_Speed", (int)UserSingleton.Instance.Weapon[WeaponIndex]["AniSpeed"] / 1000f);
             }
-            Animator.SetFloat("Set_Handgun_Shoot_Speed", (int)UserSingleton.Instance.Weapon[WeaponIndex]["AniSpeed"] / 1000f);
+            Animator.SetFloat("Set_TwoHanded_Speed", (int)UserSingleton.Instance.Weapon[WeaponIndex]["AniSpeed"] / 1000f);
         }
         if (Zombie_On)
         {
@@ -1138,7 +1138,7 @@ public class PlayerController_Z : MonoBehaviour {
     }
     void SyncSight_Y()
     {
-        if (Sight_Y == MainCameraTransformX)
+        if (Sight_Y == MainCameraTransformX && VerticalAnimation == Sight_Y / 90f)
         {
             return;
         }
@@ -1198,7 +1198,8 @@ public class PlayerController_Z : MonoBehaviour {
                     float magnitude = Direction.magnitude;
                     Vector3 directionNormalized = Direction / magnitude;
                     RaycastHit Hit;
-                    if (Physics.Raycast(MainCameraTransform.position, directionNormalized, out Hit, Distance, layerMask))
+                    // Only a hitbox has the character or monster above it that Impack_Detail reads.
+                    if (Physics.Raycast(MainCameraTransform.position, directionNormalized, out Hit, Distance, layerMask) && (Hit.collider.CompareTag("Body") || Hit.collider.CompareTag("Head")))
                     {
                         Impack_Detail(Hit, false, 1f);
                     }
@@ -1623,7 +1624,7 @@ public class PlayerController_Z : MonoBehaviour {
         {
             return;
         }
-        if (UserSingleton.Instance.WeaponType == 4)
+        if ((string)UserSingleton.Instance.Weapon[EquipedWeapon]["Type"] == "Melee")
         {
             return;
         }

@@ -44,15 +44,15 @@ public class PlayerLevel : MonoBehaviour {
 	}
 	/// <summary>
 	/// Level is the 1-based index of the first row whose EXP threshold is above the total. With
-	/// thresholds 100 and 250, a total of 120 gives level 2. If the total reaches every threshold,
-	/// check_L stays 0 and 0 is saved.
+	/// thresholds 100 and 250, a total of 120 gives level 2. A total that reaches every threshold
+	/// gives the level after the last row.
 	/// </summary>
 	public void GetEXP(int value)
 	{
 		int playerEXP_L = ES2.Load<int>("PlayerEXP");
 		playerEXP_L += value;
 		ES2.Save(playerEXP_L,"PlayerEXP");
-		int check_L = 0;
+		int check_L = LevelCSV.Count + 1;
 		for (int i = 0; i < LevelCSV.Count; i++) {
 			if(playerEXP_L < (int)LevelCSV[i]["EXP"]){
 				check_L = i + 1;

@@ -326,8 +326,8 @@ public class Room_Property : MonoBehaviour
     }
 
     /// <summary>
-    /// Sorts players by p_exp, highest first. Every player must have p_exp set as an int, and
-    /// nicknames must be unique, because Dictionary.Add throws on a duplicate key.
+    /// Sorts players by p_exp, highest first; a player whose p_exp is not synced yet counts 0.
+    /// Nicknames must be unique, because Dictionary.Add throws on a duplicate key.
     /// </summary>
     [PunRPC]
     public void ReNewal_UserList_ZombieIO()
@@ -338,7 +338,7 @@ public class Room_Property : MonoBehaviour
 
         foreach (PhotonPlayer player in players)
         {
-            Name_Exp.Add(player.NickName, (int)player.CustomProperties["p_exp"]);
+            Name_Exp.Add(player.NickName, (int)(player.CustomProperties["p_exp"] ?? 0));
         }
 
         var Descending = Name_Exp.OrderByDescending(name => name.Value)
@@ -425,21 +425,21 @@ public class Room_Property : MonoBehaviour
                     {
                         // The int overload excludes the upper bound, so the pick is in 0 to
                         // CombatPlayerCount-1. The count here comes from Checked_CombatPlayer,
-                        // which counts active players, so slots beyond that count are never
-                        // picked.
+                        // which counts active players, so slots beyond that count are reached
+                        // only by the scans below, which cover every slot.
                         ViewIndex = Random.RandomRange(0, CombatPlayerCount);
 
                         // If the random slot is empty or inactive, the first active slot that is
                         // not the local player is used instead.
                         if (Player[ViewIndex] == null || Player[ViewIndex].activeInHierarchy == false)
                         {
-                            for (i = 0; i < CombatPlayerCount; i++)
+                            for (int j = 0; j < Player.Length; j++)
                             {
-                                if (Player[i] != null && Player[i].activeInHierarchy == true)
+                                if (Player[j] != null && Player[j].activeInHierarchy == true)
                                 {
-                                    if (Player[i].name != PlayerController_Z.Instance.PlayerName_S)
+                                    if (Player[j].name != PlayerController_Z.Instance.PlayerName_S)
                                     {
-                                        ViewIndex = i;
+                                        ViewIndex = j;
                                         break;
                                     }
                                 }
@@ -447,11 +447,11 @@ public class Room_Property : MonoBehaviour
                         }
                         else if (Player[ViewIndex].name == PlayerController_Z.Instance.PlayerName_S)
                         {
-                            for (i = 0; i < CombatPlayerCount; i++)
+                            for (int j = 0; j < Player.Length; j++)
                             {
-                                if (Player[i] != null && Player[i].name != PlayerController_Z.Instance.PlayerName_S)
+                                if (Player[j] != null && Player[j].name != PlayerController_Z.Instance.PlayerName_S)
                                 {
-                                    ViewIndex = i;
+                                    ViewIndex = j;
                                     break;
                                 }
                             }

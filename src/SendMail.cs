@@ -11,23 +11,24 @@ public class SendMail : MonoBehaviour {
 
 	/// <summary>
 	/// Sends one plain-text mail over SMTP on port 587 with SSL enabled; the call blocks until the
-	/// server accepts or throws.
+	/// server accepts or throws. The sender's account comes from the settings MAIL_SENDER and
+	/// MAIL_PASSWORD, not from the build.
 	/// </summary>
 	public static void Send(String mailAddress, String mailDesc)
 	{
-		MailMessage mail = new MailMessage(); 
+		using MailMessage mail = new MailMessage(); 
 		String strOS = "PC";
 		// The OS label is always "Android" here; the "PC" value is overwritten before use.
 		strOS = "Android";
 		String strBody = String.Format("OS : {0}" + Environment.NewLine + Environment.NewLine + "[ Mail Desc]" + Environment.NewLine + Environment.NewLine + "{1}", strOS, mailDesc);
-		mail.From = new MailAddress("보내는 사람 메일 주소");
+		mail.From = new MailAddress(Environment.GetEnvironmentVariable("MAIL_SENDER"));
 		mail.To.Add(mailAddress);
 		mail.Subject = "메일제목";
 		mail.Body = strBody;
 			
-		SmtpClient smtpServer = new SmtpClient("smtp.gmail.com");
+		using SmtpClient smtpServer = new SmtpClient("smtp.gmail.com");
 		smtpServer.Port = 587;
-		smtpServer.Credentials = new NetworkCredential("보내는 사람 메일 주소", "보내는 사람 메일 비밀번호") as ICredentialsByHost;
+		smtpServer.Credentials = new NetworkCredential(Environment.GetEnvironmentVariable("MAIL_SENDER"), Environment.GetEnvironmentVariable("MAIL_PASSWORD")) as ICredentialsByHost;
 
 		smtpServer.EnableSsl = true;
 		// This callback is process-wide, so it also applies to every other web request made after

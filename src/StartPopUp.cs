@@ -35,16 +35,15 @@ public class StartPopUp : MonoBehaviour
 			StartPopUpOrder = ES2.Load<int>("StartPopUpOrder");
 			StartPopUp_Ob_Count = StartPopUp_Ob.Length;
 
-			// Compares only the day of the month, so the same day in the next month is treated as
-			// already shown.
-			if (System.DateTime.Now.ToString ("dd") != ES2.Load<string> ("didReviewTimeDay") && StartPopUpOrder < StartPopUp_Ob_Count) {
+			// Compares the whole date, so only today counts as already shown.
+			if (System.DateTime.Now.ToString ("yyyyMMdd") != ES2.Load<string> ("didReviewTimeDay") && StartPopUpOrder < StartPopUp_Ob_Count) {
 				StartPopUp_Ob[StartPopUpOrder].SetActive(true);
 			}
 		}
 	}
 
 	/// <summary>
-	/// Moves to the next pop-up and stamps today's day so no more pop-ups appear today.
+	/// Moves to the next pop-up and stamps today's date so no more pop-ups appear today.
 	/// </summary>
 	public void Plus_StartPopUpOrder()
 	{
@@ -52,7 +51,7 @@ public class StartPopUp : MonoBehaviour
 		StartPopUpOrder ++;
 
 		ES2.Save (StartPopUpOrder, "StartPopUpOrder"); 
-		string TimeDay = System.DateTime.Now.ToString("dd");
+		string TimeDay = System.DateTime.Now.ToString("yyyyMMdd");
 		ES2.Save (TimeDay, "didReviewTimeDay");
 	}	
 }

@@ -342,7 +342,7 @@ public class UI_HUDCombat : MonoBehaviour {
 	/// zombie offset. Equip_4 also resets the zoom.
 	/// </summary>
 	public void Set_Zombie_UIButton(){
-		for(int i=0;i<8;i++){
+		for(int i=0;i<9;i++){
 			Viewing_UIButton[i].SetActive(false);
 			Human_UIButton[i].SetActive(false);
 			Zombie_UIButton[i].SetActive(true);
@@ -1332,7 +1332,7 @@ public class UI_HUDCombat : MonoBehaviour {
 	}
 	
 	public void Confirm_JoinManualRoom(){
-		if(RoomName_Make_Ini == ManualRoomID_Join.text){
+		if(RoomName_Join_Ini == ManualRoomID_Join.text){
 			Massage.Instance.Do_CenterMassage_Up("M_WriteRoomname", Color.white);
 		} else {
 			ES2.Save<string>("ManualJoin", "RoomMakingType");
@@ -1364,7 +1364,7 @@ public class UI_HUDCombat : MonoBehaviour {
 			FieldOfView = PlayerController_Z.Instance.MainCamera.GetComponent<Camera>().fieldOfView;
 			do {
 				if(!Zoom_b){
-					yield return null;
+					yield break;
 				}
 				FieldOfView -= 2;
 				PlayerController_Z.Instance.MainCamera.GetComponent<Camera>().fieldOfView = FieldOfView;
@@ -1384,7 +1384,7 @@ public class UI_HUDCombat : MonoBehaviour {
 			FieldOfView = PlayerController_Z.Instance.MainCamera.GetComponent<Camera>().fieldOfView;
 			do {
 				if(Zoom_b){
-					yield return null;
+					yield break;
 				}
 				FieldOfView += 2;
 				PlayerController_Z.Instance.MainCamera.GetComponent<Camera>().fieldOfView = FieldOfView;
@@ -1399,12 +1399,16 @@ public class UI_HUDCombat : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Snaps back to the unzoomed state at once: field of view 60 and full rotation speed. RoundAim
-	/// and Point are not shown again here.
+	/// Snaps back to the unzoomed state at once: field of view 60, full rotation speed, and the
+	/// RoundAim and Point that a finished zoom-in hid shown again.
 	/// </summary>
 	public void Default_Zoom(){
 		Zoom_b = false;
+		if(Scope.activeSelf){
+			RoundAim.SetActive(true);
+		}
 		Scope.SetActive(false);
+		Point.SetActive(true);
 		PlayerController_Z.Instance.MainCamera.GetComponent<Camera>().fieldOfView = 60;
 		UserSingleton.Instance.RotationSpeed_Option_Zoom = 1f;
 	}

@@ -157,7 +157,8 @@ public class UserSingleton : MonoBehaviour {
 	void Human_Ini () {
 
 		// Ini_Character marks the starting roster as granted. Once it is saved, this block never
-		// runs again.
+		// runs again; the ownership loop after it runs on every setup, so new Character rows get
+		// their keys.
 		if(ES2.Exists("Ini_Character")){
 
         }else{
@@ -176,23 +177,6 @@ public class UserSingleton : MonoBehaviour {
             string HumanOwnKey2 = "Human_Own_" + RandomZombieNum;
             ES2.Save(true, HumanOwnKey2);
 
-            for (int i = 0; i < Character.Count; i++) {
-                string key = "Human_Own_" + i;
-                if (!ES2.Exists(key))
-                {
-                    // Only the exact text "TRUE" grants ownership. Any other value, including
-                    // "true", saves false.
-                    if ((string)Character[i]["Default_Own"] == "TRUE")
-                    {
-                        ES2.Save(true, key);
-                    }
-                    else
-                    { ES2.Save(false, key); }
-                }
-            }
-
-
-
             // Equip and Select start on the same random picks.
             if (!ES2.Exists("EquipHuman"))
 			{ ES2.Save(RandomWeaponNum, "EquipHuman"); }
@@ -204,6 +188,20 @@ public class UserSingleton : MonoBehaviour {
             if (!ES2.Exists("SelectZombie"))
             { ES2.Save(RandomZombieNum, "SelectZombie"); }
 		}
+        for (int i = 0; i < Character.Count; i++) {
+            string key = "Human_Own_" + i;
+            if (!ES2.Exists(key))
+            {
+                // Only the exact text "TRUE" grants ownership. Any other value, including
+                // "true", saves false.
+                if ((string)Character[i]["Default_Own"] == "TRUE")
+                {
+                    ES2.Save(true, key);
+                }
+                else
+                { ES2.Save(false, key); }
+            }
+        }
 	}
 
     /// <summary>

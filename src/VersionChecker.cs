@@ -1,5 +1,7 @@
 using UnityEngine;
 using System;
+using System.Collections;
+using System.Threading.Tasks;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Globalization;
@@ -19,15 +21,18 @@ public class VersionChecker : MonoBehaviour
     public float StoreVersion;
     public float AppVersion;
 
-    private void Start()
+    private IEnumerator Start()
     {
         UI_HUDCombat.Instance.DisPlayDataName[11].text = "V_Start";
         UI_HUDCombat.Instance.DisPlayData[11].text = string.Format("{0}", DateTime.Now + "_" + DateTime.Now.Millisecond);
 
         // Google Play Store에 작성된 현재 배포된 버전 확인
         var webGet = new HtmlWeb();
-        // Load is synchronous, so Start waits for the page before continuing.
-        var document = webGet.Load(url);
+        // The page loads off the main thread, so the game keeps running while Start waits for it.
+        // A failed load counts as an empty page.
+        var load = Task.Run(() => webGet.Load(url));
+        while (!load.IsCompleted) yield return null;
+        var document = load.Status == TaskStatus.RanToCompletion ? load.Result : new HtmlDocument();
         string ver = string.Empty;
 
         // Takes the text of a div with class 'content' and itemprop softwareVersion. The last

@@ -118,7 +118,9 @@ public class Zombie_NPC_DefeceMode : MonoBehaviour {
         // player straight along +x gives 90.
         float ResultDeg = ResultRad * 57.29578f;
 
-        float Dd = this.transform.position.y - ResultDeg;
+        // The indicator takes the player's heading less the direction from the player to the
+        // attacker, which is ResultDeg turned half round.
+        float Dd = Player_Ob.transform.eulerAngles.y - (ResultDeg + 180f);
 
         UI_HUDCombat.Instance.Do_DamagedDirection(Dd);
 

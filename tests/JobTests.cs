@@ -1,5 +1,6 @@
 // One short test a job of DESIGN.md, through the scripts as the example joins them.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -76,6 +77,7 @@ public class JobTests : GameTest
         Do("click UI_HUDCombat.Open_JoinManualRoom", "type UI_HUDCombat.ManualRoomID_Join nowhere", "click UI_HUDCombat.Confirm_JoinManualRoom");
         Assert.True(Until(() => UI_OutGame.Instance.ServerLog.text.Contains("ManualJoin : ManualRoomID nowhere") && PhotonNetwork.inRoom));
         Assert.NotEqual("nowhere", PhotonNetwork.room.Name);
+        Assert.Equal("M_JoinRoomFail", Massage.Instance.CenterMassage_Up.text);
 
         Do("click UI_HUDCombat.ReJoin");
         Assert.True(Until(() => InMode("teambattle")));
@@ -101,7 +103,10 @@ public class JobTests : GameTest
         Assert.InRange(Math.Abs((me.transform.eulerAngles.y - facing + 540) % 360 - 180), 9f, 11f);
         Do("key Alpha2 0.1", "wait 0.1");
         Assert.Equal(ES2.Load<int>("Equip_2"), me.CurWeapon);
-        Do("key Alpha3 0.1", "click UI_HUDCombat.ZoomInOut", "wait 1");
+        Do("key Alpha3 0.1", "click UI_HUDCombat.ZoomInOut", "wait 0.1", "click UI_HUDCombat.ZoomInOut", "wait 1");
+        Assert.Equal(60, me.MainCamera.GetComponent<Camera>().fieldOfView);
+        Assert.False(UI_HUDCombat.Instance.Scope.activeSelf);
+        Do("click UI_HUDCombat.ZoomInOut", "wait 1");
         Assert.Equal(10, me.MainCamera.GetComponent<Camera>().fieldOfView);
         EngineDriver.SetKey(KeyCode.Keypad2, true);
         Program.Frame();
@@ -221,8 +226,16 @@ public class JobTests : GameTest
     [Fact]
     public void Job14_SavedLanguagePicksTitleAndBackground()
     {
+        var culture = CultureInfo.CurrentUICulture;
+        CultureInfo.CurrentUICulture = new CultureInfo("es-ES");
+        try { Start(); } finally { CultureInfo.CurrentUICulture = culture; }
+        EngineDriver.LoadScene("combat");
+        Program.Frame();
+        Assert.Equal("Spanish", I2.Loc.LocalizationManager.CurrentLanguage);
+
         ES2.Save("Korean", "Language");
-        Start();
+        EngineDriver.LoadScene("combat");
+        Program.Frame();
         Assert.Equal("Korean", I2.Loc.LocalizationManager.CurrentLanguage);
         Assert.Equal("[FF562F]좀비 마을[FFFFFF] 온라인", UI_HUDCombat.Instance.GameTitle_T.text);
         Assert.True(Language.Instance.Korean_BackGround.activeSelf && !Language.Instance.English_BackGround.activeSelf);
@@ -281,10 +294,15 @@ public class JobTests : GameTest
         {
             Start();
             var checker = Find<VersionChecker>();
-            Assert.Equal(2f, checker.StoreVersion);
+            Assert.True(Until(() => checker.StoreVersion == 2f));
             Assert.True(checker.VersionCheck_Ob.activeSelf);
             Assert.Equal("Go to Update2", checker._textVersion.text);
             Assert.Contains("OpenURL http://127.0.0.1:" + port + "/store", Printed("click VersionChecker.Go_Update"));
+
+            listener.Stop();
+            EngineDriver.LoadScene("combat");
+            Assert.DoesNotContain("Exception", Captured(() => Assert.True(Until(() => UI_HUDCombat.Instance.DisPlayData[12].text != ""))));
+            Assert.Equal("NoMarketVersion", UI_HUDCombat.Instance.DisPlayDataName[13].text);
         }
         finally { Environment.SetEnvironmentVariable("STORE_URL", null); listener.Stop(); }
     }
@@ -365,6 +383,10 @@ public class JobTests : GameTest
         int hp = me.CurHP;
         Assert.True(Until(() => me.CurHP < hp, 30));
         Assert.True(Vector3.Distance(npc.transform.position, me.transform.position) <= npc.AttackDist + 0.5f);
+        // The indicator turns by the player's heading less the direction to the zombie.
+        Vector3 to = npc.transform.position - me.transform.position;
+        double expected = me.transform.eulerAngles.y - Math.Atan2(to.x, to.z) * 180 / Math.PI;
+        Assert.InRange((UI_HUDCombat.Instance.DamagedDirection_Ob.transform.eulerAngles.z - expected + 900) % 360 - 180, -5, 5);
         Assert.True(npc.Animator.GetBool("Shoot_b"));
     }
 }

@@ -1,6 +1,9 @@
-// The rules the jobs rest on: matchmaking, checked property writes, levels, the defence tables, team
-// choice and the game-end winners with their gold.
+// The rules the jobs rest on: matchmaking, checked property writes, levels, character ownership in an
+// older save, the defence tables, team choice and the game-end winners with their gold.
+using System;
+using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -30,7 +33,7 @@ public class RuleTests : GameTest
     public void ModeChoiceJoinsOnlyARoomOfThatMode()
     {
         using var other = new OtherPlayer(Port);
-        other.Create("zombies", "zombie", 8, visible: true);
+        other.Create("zombies", "zombie", 12, visible: true);
         Start();
         Assert.Equal("zombies", PhotonNetwork.room.Name);
         Do("click UI_HUDCombat.Join_HvsH_Room");
@@ -75,7 +78,25 @@ public class RuleTests : GameTest
         Assert.Equal("500", PlayerLevel.Instance.Reward_Count_T.text);
         Assert.Equal(4, ES2.Load<int>("PlayerLevel_Before"));
         Do("click PlayerLevel.GetEXP 100000");
-        Assert.Equal(0, ES2.Load<int>("PlayerLevel"));
+        Assert.Equal(11, ES2.Load<int>("PlayerLevel"));
+    }
+
+    [Fact]
+    public void SaveFromBeforeNewCharacterRowsGetsTheirOwnershipKeys()
+    {
+        Start();
+        var save = JsonNode.Parse(File.ReadAllText(Save)).AsObject();
+        Assert.True(save.Remove("Human_Own_21"));
+        string older = Save + ".older";
+        File.WriteAllText(older, save.ToJsonString());
+        Environment.SetEnvironmentVariable("ES2_PATH", older);
+        try
+        {
+            EngineDriver.LoadScene("combat");
+            Program.Frame();
+            Assert.True(ES2.Exists("Human_Own_21"));
+        }
+        finally { Environment.SetEnvironmentVariable("ES2_PATH", Save); File.Delete(older); }
     }
 
     [Fact]

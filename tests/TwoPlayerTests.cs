@@ -133,6 +133,8 @@ public class TwoPlayerTests : GameTest
         using (a) using (b)
         {
             Assert.True(Screen(a, "character", "character Bob None", 20) && Screen(b, "character", "character Alice None", 20));
+            Assert.True(Screen(a, "UIButton_8", "Zombie_UIButton_8 at", 40));
+            Assert.DoesNotContain("Human_UIButton_8 at", a.Show("UIButton_8"));
             var pickupsA = Thing.Matches(a.Show("EXP_")).Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value + m.Groups[4].Value);
             var pickupsB = Thing.Matches(b.Show("EXP_")).Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value + m.Groups[4].Value);
             var shown = pickupsA.Keys.Intersect(pickupsB.Keys).ToList();

@@ -101,7 +101,8 @@ namespace UnityEngine
         {
             var m = FindMethod(target.GetType(), name, args.Length);
             if (m == null) return false;
-            try { m.Invoke(target, args.Length == 0 ? null : args); }
+            // a coroutine Start (or other message) runs as a coroutine, as in Unity
+            try { if (m.Invoke(target, args.Length == 0 ? null : args) is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine); }
             catch (TargetInvocationException e) { LogException(e.InnerException); }
             catch (ArgumentException e) { LogException(e); }
             return true;
