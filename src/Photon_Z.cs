@@ -156,7 +156,7 @@ public class Photon_Z : MonoBehaviour
         
         int mm;
         // Each mode filters on its own player cap, the maxplayer argument, as CreateRoom sets it.
-        if(ES2.Load<string>("GameMode") == "zombieio") mm = Room_Property.Instance.MaxPlayer_ZombieIO; else mm = maxplayer;
+        mm = maxplayer;
         UI_OutGame.Instance.ServerLog.text += "\nJoinRoom_" + value + "_" + string.Format("{0}",mm) + "(156)";        
         // Matches only rooms whose lobby-listed r_mode equals this mode and whose max players
         // equals mm. If none matches, OnPhotonRandomJoinFailed creates a room.
