@@ -294,14 +294,15 @@ public class JobTests : GameTest
         {
             Start();
             var checker = Find<VersionChecker>();
-            Assert.True(Until(() => checker.StoreVersion == 2f));
+            // The page loads on another thread in real time, while test frames run as fast as they come.
+            Assert.True(Until(() => checker.StoreVersion == 2f, 600));
             Assert.True(checker.VersionCheck_Ob.activeSelf);
             Assert.Equal("Go to Update2", checker._textVersion.text);
             Assert.Contains("OpenURL http://127.0.0.1:" + port + "/store", Printed("click VersionChecker.Go_Update"));
 
             listener.Stop();
             EngineDriver.LoadScene("combat");
-            Assert.DoesNotContain("Exception", Captured(() => Assert.True(Until(() => UI_HUDCombat.Instance.DisPlayData[12].text != ""))));
+            Assert.DoesNotContain("Exception", Captured(() => Assert.True(Until(() => UI_HUDCombat.Instance.DisPlayData[12].text != "", 600))));
             Assert.Equal("NoMarketVersion", UI_HUDCombat.Instance.DisPlayDataName[13].text);
         }
         finally { Environment.SetEnvironmentVariable("STORE_URL", null); listener.Stop(); }
