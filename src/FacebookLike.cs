@@ -34,9 +34,9 @@ public class FacebookLike : MonoBehaviour {
         // The flag is saved first. The coin total is then read, increased and written back under
         // the key ModuleMaster supplies.
         ES2.Save(true, "GoFacebook");
-        int temp = ES2.Load<int>(ModuleMaster.Instance.Coin);
-        temp += Rewards;
-        ES2.Save(temp, ModuleMaster.Instance.Coin);
+        int coin = ES2.Load<int>(ModuleMaster.Instance.Coin);
+        coin += Rewards;
+        ES2.Save(coin, ModuleMaster.Instance.Coin);
         ModuleMaster.Instance.Close_Window();
     }
     /// <summary>

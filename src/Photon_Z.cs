@@ -209,34 +209,34 @@ public class Photon_Z : MonoBehaviour
                 // stores 2, 2 gives zombie and stores 3, and any other value gives zombieio and
                 // stores 0. Four empty-mode creations in a row therefore cycle through all four
                 // modes.
-                int pls = ES2.Load<int>("RoomTypeOrder");
-                string gmd;
+                int roomTypeOrder = ES2.Load<int>("RoomTypeOrder");
+                string gameMode;
 
-                if(pls == 0)
+                if(roomTypeOrder == 0)
                 {
-                    pls = pls + 1;
-                    ES2.Save<int>(pls,"RoomTypeOrder");
-                    gmd = "teambattle";
+                    roomTypeOrder = roomTypeOrder + 1;
+                    ES2.Save<int>(roomTypeOrder,"RoomTypeOrder");
+                    gameMode = "teambattle";
                 }
-                else if(pls == 1)
+                else if(roomTypeOrder == 1)
                 {
-                    pls = pls + 1;
-                    ES2.Save<int>(pls,"RoomTypeOrder");
-                    gmd = "defence";
+                    roomTypeOrder = roomTypeOrder + 1;
+                    ES2.Save<int>(roomTypeOrder,"RoomTypeOrder");
+                    gameMode = "defence";
                 }
-                else if(pls == 2)
+                else if(roomTypeOrder == 2)
                 {
-                    pls = pls + 1;
-                    ES2.Save<int>(pls,"RoomTypeOrder");
-                    gmd = "zombie";
+                    roomTypeOrder = roomTypeOrder + 1;
+                    ES2.Save<int>(roomTypeOrder,"RoomTypeOrder");
+                    gameMode = "zombie";
                 }
                 else
                 {
                     ES2.Save<int>(0,"RoomTypeOrder");
-                    gmd = "zombieio";
+                    gameMode = "zombieio";
                 }
 
-                ES2.Save<string>(gmd,"GameMode");
+                ES2.Save<string>(gameMode,"GameMode");
             }
             else        //  서버에 방이 없으면 default로 생성
             {

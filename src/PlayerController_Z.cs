@@ -1222,8 +1222,8 @@ public class PlayerController_Z : MonoBehaviour {
         AimSpray_X = Mathf.Clamp(UnityEngine.Random.RandomRange(-UI_HUDCombat.Instance.AimSize, UI_HUDCombat.Instance.AimSize), -40f, 40f) / 3000f;
         AimSpray_Y = Mathf.Clamp(UnityEngine.Random.RandomRange(-UI_HUDCombat.Instance.AimSize, UI_HUDCombat.Instance.AimSize), -40f, 40f) / 3000f;
         RaycastHit hit;
-        float Xdistance = 10000f;
-        if (Physics.Raycast(MainCameraTransform.position, MainCameraTransform.forward + new Vector3(AimSpray_X, AimSpray_Y, 0), out hit, Xdistance, layerMask))
+        float distance = 10000f;
+        if (Physics.Raycast(MainCameraTransform.position, MainCameraTransform.forward + new Vector3(AimSpray_X, AimSpray_Y, 0), out hit, distance, layerMask))
         {
             if (hit.collider.gameObject.layer == 9)
             {
@@ -1396,9 +1396,9 @@ public class PlayerController_Z : MonoBehaviour {
                     else if (Room_Property.Instance.r_mode == "zombieio")
                     {
                         int beforeValue = (int)PhotonNetwork.player.CustomProperties["p_exp"];
-                        int letValue = (int)PhotonNetwork.player.CustomProperties["p_exp"] + (int)PhotonPlayer.Find(Hit.collider.gameObject.transform.parent.gameObject.GetComponent<PlayerController_Z>().PlayerIndex).CustomProperties["p_exp"];
-                        CheckLevelUP(letValue);
-                        Room_Property.Instance.Set_PlayerValue_Int("p_exp", beforeValue, letValue);
+                        int newValue = (int)PhotonNetwork.player.CustomProperties["p_exp"] + (int)PhotonPlayer.Find(Hit.collider.gameObject.transform.parent.gameObject.GetComponent<PlayerController_Z>().PlayerIndex).CustomProperties["p_exp"];
+                        CheckLevelUP(newValue);
+                        Room_Property.Instance.Set_PlayerValue_Int("p_exp", beforeValue, newValue);
                     }
                     SoundManager.Instance.Kill.Play();
                 }
@@ -2179,8 +2179,8 @@ public class PlayerController_Z : MonoBehaviour {
             if (Zombie_On == true)
             {
                 Zombie_On_Before = Zombie_On;
-                int Zindex = ES2.Load<int>("EquipZombie");
-                PV.RPC("ReBirth_Make_PCAsset", PhotonTargets.All, Zindex);
+                int zombieIndex = ES2.Load<int>("EquipZombie");
+                PV.RPC("ReBirth_Make_PCAsset", PhotonTargets.All, zombieIndex);
             }
         }
     }

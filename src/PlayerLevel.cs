@@ -82,9 +82,9 @@ public class PlayerLevel : MonoBehaviour {
 	/// </summary>
 	public void Get_Rewards()
 	{
-		int check_Coin = ES2.Load<int>(ModuleMaster.Instance.Coin);
-		check_Coin += Reward_Count;
-		ES2.Save (check_Coin, ModuleMaster.Instance.Coin);
+		int coin = ES2.Load<int>(ModuleMaster.Instance.Coin);
+		coin += Reward_Count;
+		ES2.Save (coin, ModuleMaster.Instance.Coin);
 		ModuleMaster.Instance.Close_Window ();
 		ConditionPopUp.Instance.Check_Next();
 

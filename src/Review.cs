@@ -36,9 +36,9 @@ public class Review : UnityEngine.MonoBehaviour {
 
         // Coins are read, increased and written back under the key held in
         // ModuleMaster.Instance.Coin, so the saved balance grows by Rewards on every call.
-        int Temp = ES2.Load<int>(ModuleMaster.Instance.Coin);
-        Temp += Rewards;
-        ES2.Save<int>(Temp, ModuleMaster.Instance.Coin);
+        int coin = ES2.Load<int>(ModuleMaster.Instance.Coin);
+        coin += Rewards;
+        ES2.Save<int>(coin, ModuleMaster.Instance.Coin);
 
         ModuleMaster.Instance.Close_Window();
     }

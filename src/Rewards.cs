@@ -16,8 +16,8 @@ public class Rewards : MonoBehaviour {
 	/// </summary>
 	public void Give_GameCoin(int value)
 	{
-		int check_Coin = ES2.Load<int>(ModuleMaster.Instance.Coin);
-		check_Coin += value ;
-		ES2.Save (check_Coin, ModuleMaster.Instance.Coin);
+		int coin = ES2.Load<int>(ModuleMaster.Instance.Coin);
+		coin += value ;
+		ES2.Save (coin, ModuleMaster.Instance.Coin);
 	}
 }

@@ -347,38 +347,38 @@ public class Room_Property : MonoBehaviour
 
 
         string UserList = "aa";
-        string UserList2 = "bb"; 
-        int k = 1;
+        string UserLine = "bb"; 
+        int rank = 1;
         foreach (var entry in Descending)
         {
-            if (k == 1)
+            if (rank == 1)
             {
                 
                 // The local player's line gets an NGUI colour tag, which highlights that player's
                 // own rank.
                 if (entry.Id == PlayerController_Z.Instance.PlayerName_S)
                 {
-                    UserList = "[7AFF7B]#" + string.Format("{0}", k) + ". " + entry.Id + " (" + entry.Point + ")";
+                    UserList = "[7AFF7B]#" + string.Format("{0}", rank) + ". " + entry.Id + " (" + entry.Point + ")";
                 }
                 else
                 {
-                    UserList = "#" + string.Format("{0}", k) + ". " + entry.Id + " (" + entry.Point + ")";
+                    UserList = "#" + string.Format("{0}", rank) + ". " + entry.Id + " (" + entry.Point + ")";
                 }
             }
             else
             {
                 if (entry.Id == PlayerController_Z.Instance.PlayerName_S)
                 {
-                    UserList2 = "[7AFF7B]#" + string.Format("{0}", k) + ". " + entry.Id + " (" + entry.Point + ")";
-                    UserList = UserList + "\n" + UserList2;
+                    UserLine = "[7AFF7B]#" + string.Format("{0}", rank) + ". " + entry.Id + " (" + entry.Point + ")";
+                    UserList = UserList + "\n" + UserLine;
                 }
                 else
                 {
-                    UserList2 = "#" + string.Format("{0}", k) + ". " + entry.Id + " (" + entry.Point + ")";
-                    UserList = UserList + "\n" + UserList2;
+                    UserLine = "#" + string.Format("{0}", rank) + ". " + entry.Id + " (" + entry.Point + ")";
+                    UserList = UserList + "\n" + UserLine;
                 }
             }
-            k++;
+            rank++;
         }
         UI_HUDCombat.Instance.UserList_Sort_T.text = UserList;
     }
@@ -704,8 +704,8 @@ public class Room_Property : MonoBehaviour
         }
         // Increments the head count with a checked update. If another client changed r_peoplecount
         // since it was read, Photon rejects this write and the increment is lost.
-        int ia = (int)PhotonNetwork.room.CustomProperties["r_peoplecount"];
-        Set_RoomValue_int("r_peoplecount", ia, ia + 1);
+        int peopleCount = (int)PhotonNetwork.room.CustomProperties["r_peoplecount"];
+        Set_RoomValue_int("r_peoplecount", peopleCount, peopleCount + 1);
         // The chosen tag is copied to the singleton and to the GameObject tag after the team is
         // set, so tag comparisons elsewhere see the final team.
         UserSingleton.Instance.PlayerTag = PlayerController_Z.Instance.PlayerTag;

@@ -128,16 +128,16 @@ public class SoundManager : MonoBehaviour
 
 		// Random.Range with integers excludes the upper bound, so the clip arrays need at least
 		// three entries here.
-		int R = Random.Range (0, 3);
-		Z_TurnZombie.clip = TurnZombie_Clip [R];
+		int clipIndex = Random.Range (0, 3);
+		Z_TurnZombie.clip = TurnZombie_Clip [clipIndex];
 		Z_TurnZombie.Play ();
 	}
 	public void ZombieAttack() {
 
 	}
 	public void ZombieDead() {
-		int R = Random.Range (0, 3);
-		Z_Dead.clip = Z_Dead_Clip [R];
+		int clipIndex = Random.Range (0, 3);
+		Z_Dead.clip = Z_Dead_Clip [clipIndex];
 		Z_Dead.Play ();
 	}
 	/// <summary>
@@ -150,12 +150,12 @@ public class SoundManager : MonoBehaviour
 
 
 		// Picks from indices 0 to 5, so Z_BackGround_Clip needs six entries.
-		int R = Random.Range (0, 6);
-		Z_BackGround.clip = Z_BackGround_Clip [R];
+		int clipIndex = Random.Range (0, 6);
+		Z_BackGround.clip = Z_BackGround_Clip [clipIndex];
 		Z_BackGround.Play ();
-		float RT = Random.Range (1, 8);
+		float waitTime = Random.Range (1, 8);
 		
-		yield return new WaitForSeconds (RT);
+		yield return new WaitForSeconds (waitTime);
 		}
 
 	}
@@ -168,11 +168,11 @@ public class SoundManager : MonoBehaviour
 	{
 		yield return new WaitForSeconds(5);
 
-		float AudioZize =  Ob.volume;
+		float startVolume =  Ob.volume;
 
 		for(int i = 9; i >= 0; i-- )
 		{
-			Ob.volume = i * AudioZize / 10;
+			Ob.volume = i * startVolume / 10;
 			yield return new WaitForSeconds(1);
 		}	
 	}

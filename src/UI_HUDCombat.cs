@@ -1112,12 +1112,12 @@ public class UI_HUDCombat : MonoBehaviour {
 	/// </summary>
 	public void Create_HvsH_Room(){
 		Do_NoManualRoom();
-		RoomOptions myroom = new RoomOptions();
-		myroom.CustomRoomPropertiesForLobby = new string[] {"r_mode", "r_gameend", "r_initime", "r_blueteamkill", "r_redteamkill", "r_peoplecount", "r_oncombat"};
-		myroom.MaxPlayers = (byte)Room_Property.Instance.MaxPlayer_TeamBattle;
+		RoomOptions roomOptions = new RoomOptions();
+		roomOptions.CustomRoomPropertiesForLobby = new string[] {"r_mode", "r_gameend", "r_initime", "r_blueteamkill", "r_redteamkill", "r_peoplecount", "r_oncombat"};
+		roomOptions.MaxPlayers = (byte)Room_Property.Instance.MaxPlayer_TeamBattle;
 		Hashtable myCustomRoomProperties = new Hashtable(){{"r_mode", "teambattle"},{"r_gameend", false},{"r_initime", 0d},{"r_blueteamkill", 0},{"r_redteamkill", 0},{"r_peoplecount", 0},{"r_zombiecount", 0},{"r_oncombat", false}};
-		myroom.CustomRoomProperties = myCustomRoomProperties;
-        PhotonNetwork.CreateRoom(string.Empty, myroom, TypedLobby.Default);
+		roomOptions.CustomRoomProperties = myCustomRoomProperties;
+        PhotonNetwork.CreateRoom(string.Empty, roomOptions, TypedLobby.Default);
 	}
 
 	/// <summary>
@@ -1136,12 +1136,12 @@ public class UI_HUDCombat : MonoBehaviour {
 
 	public void Create_Defence_Room(){
 		Do_NoManualRoom();
-		RoomOptions myroom = new RoomOptions();
-		myroom.CustomRoomPropertiesForLobby = new string[] {"r_mode", "r_gameend", "r_initime", "r_blueteamkill", "r_redteamkill", "r_peoplecount", "r_oncombat"};
-		myroom.MaxPlayers = (byte)Room_Property.Instance.MaxPlayer_Defence;
+		RoomOptions roomOptions = new RoomOptions();
+		roomOptions.CustomRoomPropertiesForLobby = new string[] {"r_mode", "r_gameend", "r_initime", "r_blueteamkill", "r_redteamkill", "r_peoplecount", "r_oncombat"};
+		roomOptions.MaxPlayers = (byte)Room_Property.Instance.MaxPlayer_Defence;
 		Hashtable myCustomRoomProperties = new Hashtable(){{"r_mode", "defence"},{"r_gameend", false},{"r_initime", 0d},{"r_blueteamkill", 0},{"r_redteamkill", 0},{"r_peoplecount", 0},{"r_zombiecount", 0},{"r_oncombat", false}};
-		myroom.CustomRoomProperties = myCustomRoomProperties;
-		PhotonNetwork.CreateRoom(string.Empty,myroom,TypedLobby.Default);
+		roomOptions.CustomRoomProperties = myCustomRoomProperties;
+		PhotonNetwork.CreateRoom(string.Empty,roomOptions,TypedLobby.Default);
 	}
 
 	public void Join_Defence_Room(){
@@ -1156,12 +1156,12 @@ public class UI_HUDCombat : MonoBehaviour {
 
 	public void Create_HvsZ_Room(){
 		Do_NoManualRoom();
-		RoomOptions myroom = new RoomOptions();
-		myroom.CustomRoomPropertiesForLobby = new string[] {"r_mode", "r_gameend", "r_initime", "r_blueteamkill", "r_redteamkill", "r_peoplecount", "r_oncombat"};
-		myroom.MaxPlayers = (byte)Room_Property.Instance.MaxPlayer_Zombie;
+		RoomOptions roomOptions = new RoomOptions();
+		roomOptions.CustomRoomPropertiesForLobby = new string[] {"r_mode", "r_gameend", "r_initime", "r_blueteamkill", "r_redteamkill", "r_peoplecount", "r_oncombat"};
+		roomOptions.MaxPlayers = (byte)Room_Property.Instance.MaxPlayer_Zombie;
 		Hashtable myCustomRoomProperties = new Hashtable(){{"r_mode", "zombie"},{"r_gameend", false},{"r_initime", 0d},{"r_blueteamkill", 0},{"r_redteamkill", 0},{"r_peoplecount", 0},{"r_zombiecount", 0},{"r_oncombat", false}};
-		myroom.CustomRoomProperties = myCustomRoomProperties;
-        PhotonNetwork.CreateRoom(string.Empty, myroom, TypedLobby.Default);
+		roomOptions.CustomRoomProperties = myCustomRoomProperties;
+        PhotonNetwork.CreateRoom(string.Empty, roomOptions, TypedLobby.Default);
 	}
 	
 	public void Join_HvsZ_Room(){
@@ -1176,12 +1176,12 @@ public class UI_HUDCombat : MonoBehaviour {
 
 	public void Create_ZvsZ_Room(){
 		Do_NoManualRoom();
-		RoomOptions myroom = new RoomOptions();
-		myroom.CustomRoomPropertiesForLobby = new string[] {"r_mode", "r_gameend", "r_initime", "r_blueteamkill", "r_redteamkill", "r_peoplecount", "r_oncombat"};
-		myroom.MaxPlayers = (byte)Room_Property.Instance.MaxPlayer_ZombieIO;
+		RoomOptions roomOptions = new RoomOptions();
+		roomOptions.CustomRoomPropertiesForLobby = new string[] {"r_mode", "r_gameend", "r_initime", "r_blueteamkill", "r_redteamkill", "r_peoplecount", "r_oncombat"};
+		roomOptions.MaxPlayers = (byte)Room_Property.Instance.MaxPlayer_ZombieIO;
 		Hashtable myCustomRoomProperties = new Hashtable(){{"r_mode", "zombieio"},{"r_gameend", false},{"r_initime", 0d},{"r_blueteamkill", 0},{"r_redteamkill", 0},{"r_peoplecount", 0},{"r_zombiecount", 0},{"r_oncombat", false}};
-		myroom.CustomRoomProperties = myCustomRoomProperties;
-        PhotonNetwork.CreateRoom(string.Empty, myroom, TypedLobby.Default);
+		roomOptions.CustomRoomProperties = myCustomRoomProperties;
+        PhotonNetwork.CreateRoom(string.Empty, roomOptions, TypedLobby.Default);
 	}
 
 	public void Join_ZvsZ_Room(){

@@ -167,10 +167,10 @@ public class UserSingleton : MonoBehaviour {
             // The int overload excludes the upper bound, so the human index is 0..6 and the zombie
             // index is 16..21. Both are saved before the loop, so the loop's Exists check leaves
             // them owned whatever their Default_Own says.
-            int RandomWeaponNum = Random.RandomRange(0, 7);
+            int RandomHumanNum = Random.RandomRange(0, 7);
 
 
-			string HumanOwnKey1 = "Human_Own_"+RandomWeaponNum;
+			string HumanOwnKey1 = "Human_Own_"+RandomHumanNum;
 			ES2.Save(true, HumanOwnKey1);
 
             int RandomZombieNum = Random.RandomRange(16, 22);
@@ -179,12 +179,12 @@ public class UserSingleton : MonoBehaviour {
 
             // Equip and Select start on the same random picks.
             if (!ES2.Exists("EquipHuman"))
-			{ ES2.Save(RandomWeaponNum, "EquipHuman"); }
+			{ ES2.Save(RandomHumanNum, "EquipHuman"); }
             if (!ES2.Exists("EquipZombie"))
             { ES2.Save(RandomZombieNum, "EquipZombie"); }
 
             if(!ES2.Exists("SelectHuman"))
-			{ ES2.Save(RandomWeaponNum, "SelectHuman"); }
+			{ ES2.Save(RandomHumanNum, "SelectHuman"); }
             if (!ES2.Exists("SelectZombie"))
             { ES2.Save(RandomZombieNum, "SelectZombie"); }
 		}

@@ -40,11 +40,11 @@ public class VersionChecker : MonoBehaviour
         HtmlNodeCollection nodes = document.DocumentNode.SelectNodes("//div[@class='content']");
         if (nodes != null)
         {
-            foreach (HtmlNode nod in nodes)
+            foreach (HtmlNode node in nodes)
             {
-                if (nod.GetAttributeValue("itemprop", string.Empty).Equals("softwareVersion"))
+                if (node.GetAttributeValue("itemprop", string.Empty).Equals("softwareVersion"))
                 {
-                    ver = nod.InnerText;
+                    ver = node.InnerText;
                 }
             }
         }

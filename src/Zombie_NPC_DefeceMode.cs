@@ -120,9 +120,9 @@ public class Zombie_NPC_DefeceMode : MonoBehaviour {
 
         // The indicator takes the player's heading less the direction from the player to the
         // attacker, which is ResultDeg turned half round.
-        float Dd = Player_Ob.transform.eulerAngles.y - (ResultDeg + 180f);
+        float rotateDegree = Player_Ob.transform.eulerAngles.y - (ResultDeg + 180f);
 
-        UI_HUDCombat.Instance.Do_DamagedDirection(Dd);
+        UI_HUDCombat.Instance.Do_DamagedDirection(rotateDegree);
 
         // Each call removes a fixed 10 HP.
         Player_Ob.GetComponent<PlayerController_Z>().CurHP -= 10;
