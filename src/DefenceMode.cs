@@ -311,7 +311,7 @@ public class DefenceMode : MonoBehaviour
             Show_Type.GetComponent<I2.Loc.Localize>().SetTerm("Weapontype_Melee");
         }
         // During the tutorial this only delays the banner by one frame.
-        if (Tutorial.Instance.OnTutorial) { yield return null; };
+        if (Tutorial.Instance.OnTutorial) { yield return null; }
         ChangeWeapon_T.gameObject.SetActive(true);
         Show_Weapon.gameObject.SetActive(true);
         Show_Type.gameObject.SetActive(true);

@@ -154,13 +154,11 @@ public class Photon_Z : MonoBehaviour
             {"r_gameend", false}                          
         };
         
-        int mm;
         // Each mode filters on its own player cap, the maxplayer argument, as CreateRoom sets it.
-        mm = maxplayer;
-        UI_OutGame.Instance.ServerLog.text += "\nJoinRoom_" + value + "_" + string.Format("{0}",mm) + "(156)";        
+        UI_OutGame.Instance.ServerLog.text += "\nJoinRoom_" + value + "_" + string.Format("{0}",maxplayer) + "(156)";        
         // Matches only rooms whose lobby-listed r_mode equals this mode and whose max players
-        // equals mm. If none matches, OnPhotonRandomJoinFailed creates a room.
-        PhotonNetwork.JoinRandomRoom(customRoomProperties, (byte)mm);    
+        // equals maxplayer. If none matches, OnPhotonRandomJoinFailed creates a room.
+        PhotonNetwork.JoinRandomRoom(customRoomProperties, (byte)maxplayer);    
     }
 
     void OnPhotonRandomJoinFailed()

@@ -1362,7 +1362,7 @@ public class PlayerController_Z : MonoBehaviour {
                     Hit.collider.gameObject.transform.parent.gameObject.GetComponent<PlayerController_Z>().PV.RPC("Dead_RPC", PhotonTargets.All, PlayerName_S, (int)Hit.distance, CharacterAssetIndex, EquipedWeapon, Zombie_On);
                     UI_HUDCombat.Instance.DeadDisplayTime = UI_HUDCombat.Instance.DeadDisplayTime_Set;
                     Room_Property.Instance.Set_PlayerValue_PlusOne("p_kill");
-                    KillCount = (int)KillCount + 1;
+                    KillCount = KillCount + 1;
                     Rank.Instance.Add_LeaderBoard_KillCount();
                     Achivement.Instance.Betrue_Kill_Achivement();
                     UI_HUDCombat.Instance.KillCount.text = string.Format("{0}", KillCount);

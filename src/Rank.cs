@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi.SavedGame;
-using UnityEngine.SocialPlatforms;
 using GooglePlayGames.BasicApi;
 
 public class Rank : MonoBehaviour {
@@ -51,7 +50,7 @@ public class Rank : MonoBehaviour {
 				Debug.Log ("Got " + scores.Length + " scores");
 				string myScores = "Leaderboard:\n";
 				foreach (IScore score in scores)
-					myScores += "\t" + score.userID + " " + score.formattedValue + " " + score.date + "\n"; ;
+					myScores += "\t" + score.userID + " " + score.formattedValue + " " + score.date + "\n";
 				Debug.Log (myScores);
 				myScores_s = myScores ;
 			}else {

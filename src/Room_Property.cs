@@ -1425,7 +1425,7 @@ public class Room_Property : MonoBehaviour
     {
         // The local r_initime must already be non-zero from a property sync, so this waits until
         // the master has stamped the start.
-        if (!isMaster && OnTimer_RestClient == false && r_initime != (double)0)
+        if (!isMaster && OnTimer_RestClient == false && r_initime != 0)
         {
             r_initime = (double)PhotonNetwork.room.CustomProperties["r_initime"];
             if (r_mode == "defence")

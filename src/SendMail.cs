@@ -17,9 +17,7 @@ public class SendMail : MonoBehaviour {
 	public static void Send(String mailAddress, String mailDesc)
 	{
 		using MailMessage mail = new MailMessage(); 
-		String strOS = "PC";
-		// The OS label is always "Android" here; the "PC" value is overwritten before use.
-		strOS = "Android";
+		String strOS = "Android";
 		String strBody = String.Format("OS : {0}" + Environment.NewLine + Environment.NewLine + "[ Mail Desc]" + Environment.NewLine + Environment.NewLine + "{1}", strOS, mailDesc);
 		mail.From = new MailAddress(Environment.GetEnvironmentVariable("MAIL_SENDER"));
 		mail.To.Add(mailAddress);
@@ -28,7 +26,7 @@ public class SendMail : MonoBehaviour {
 			
 		using SmtpClient smtpServer = new SmtpClient("smtp.gmail.com");
 		smtpServer.Port = 587;
-		smtpServer.Credentials = new NetworkCredential(Environment.GetEnvironmentVariable("MAIL_SENDER"), Environment.GetEnvironmentVariable("MAIL_PASSWORD")) as ICredentialsByHost;
+		smtpServer.Credentials = new NetworkCredential(Environment.GetEnvironmentVariable("MAIL_SENDER"), Environment.GetEnvironmentVariable("MAIL_PASSWORD"));
 
 		smtpServer.EnableSsl = true;
 		// This callback is process-wide, so it also applies to every other web request made after

@@ -299,7 +299,7 @@ public class StageObjectManager : MonoBehaviour
 			return;
 		}
 
-		for (int i = 0, Cnt = StageObject_B.Length; i < Cnt; i++) 
+		for (int i = 0; i < Count; i++) 
 		{
 			StageObject_Vector3[i] = _StageObject_Vector3[i];
 			StageObject_B[i] = _StageObject_B[i];

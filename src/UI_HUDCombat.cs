@@ -608,9 +608,6 @@ public class UI_HUDCombat : MonoBehaviour {
 		if(MoveButtonDown){
 			float x = Stick.localPosition.x;
 			float y = Stick.localPosition.y;
-			// RunRadian is computed but not used below.
-			float RunRadian = Mathf.Atan2(x,y)*Mathf.Rad2Deg;
-
 			// The stick offset is divided by the joystick radius so a full push gives length 1.
 			// For example, x=30 and y=40 on a radius of 50 gives (0.6, 0, 0.8).
 			RunVector = new Vector3(x,0,y)/MovePad.GetComponent<UIJoystick>().radius;
@@ -971,20 +968,18 @@ public class UI_HUDCombat : MonoBehaviour {
 	public void ShowReceiveMassage(string value){
 		if (TextList != null)
 		{
-			var text = value;
-			if (!string.IsNullOrEmpty(text))
+			if (!string.IsNullOrEmpty(value))
 			{
-				TextList.Add(text);
+				TextList.Add(value);
 			}
 		}
 	}
 	public void Massage_Private(string value){
 		if (TextList != null)
 		{
-			var text = value;
-			if (!string.IsNullOrEmpty(text))
+			if (!string.IsNullOrEmpty(value))
 			{
-				TextList.Add(text);
+				TextList.Add(value);
 			}
 		}
 	}
@@ -1288,8 +1283,7 @@ public class UI_HUDCombat : MonoBehaviour {
 			Massage.Instance.Do_CenterMassage_Up("M_WriteRoomname", Color.white);
 		} else {
 			ES2.Save<string>("ManualCreate", "RoomMakingType");
-			string a = ManualRoomID.text;
-			ES2.Save<string>(a, "ManualRoomID");
+			ES2.Save<string>(ManualRoomID.text, "ManualRoomID");
 			SceneManager.LoadScene("combat");
 		}
 		
@@ -1336,8 +1330,7 @@ public class UI_HUDCombat : MonoBehaviour {
 			Massage.Instance.Do_CenterMassage_Up("M_WriteRoomname", Color.white);
 		} else {
 			ES2.Save<string>("ManualJoin", "RoomMakingType");
-			string a = ManualRoomID_Join.text;
-			ES2.Save<string>(a, "ManualRoomID");
+			ES2.Save<string>(ManualRoomID_Join.text, "ManualRoomID");
 			SceneManager.LoadScene("combat");
 		}
 		

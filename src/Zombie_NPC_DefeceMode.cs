@@ -114,9 +114,8 @@ public class Zombie_NPC_DefeceMode : MonoBehaviour {
 
 
         float ResultRad = Mathf.Atan2(Deg_x, Deg_z);
-        // 57.29578 is 180/π, converting radians to degrees. Atan2(x, z) measures from +z, so a
-        // player straight along +x gives 90.
-        float ResultDeg = ResultRad * 57.29578f;
+        // Atan2(x, z) measures from +z, so a player straight along +x gives 90.
+        float ResultDeg = ResultRad * Mathf.Rad2Deg;
 
         // The indicator takes the player's heading less the direction from the player to the
         // attacker, which is ResultDeg turned half round.
