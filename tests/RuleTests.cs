@@ -1,4 +1,4 @@
-// The rules the jobs rest on: matchmaking, checked property writes, levels, character ownership in an
+// The rules the game rests on: matchmaking, checked property writes, levels, character ownership in an
 // older save, the defence tables, team choice and the game-end winners with their gold.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// The jobs that need two players: two copies of the example, each driven through its typed input, meet
+// What needs two players: two copies of the example, each driven through its typed input, meet
 // on the server stand-in.
 using System;
 using System.Collections.Generic;
@@ -89,7 +89,7 @@ public class TwoPlayerTests : GameTest
     }
 
     [Fact]
-    public void Job06_TeamBattleIsWonByKills()
+    public void TeamBattleIsWonByKills()
     {
         var (a, b) = Pair("Join_HvsH_Room", "teambattle");
         using (a) using (b)
@@ -111,7 +111,7 @@ public class TwoPlayerTests : GameTest
         System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(c.Save)).RootElement.GetProperty(key).GetProperty("value").GetInt32();
 
     [Fact]
-    public void Job07_ZombieTurnsTheKilledAndWins()
+    public void ZombieTurnsTheKilledAndWins()
     {
         var (a, b) = Pair("Join_HvsZ_Room", "zombie");
         using (a) using (b)
@@ -127,7 +127,7 @@ public class TwoPlayerTests : GameTest
     }
 
     [Fact]
-    public void Job08_ZombieIoSharesPickupsAndRanksByExp()
+    public void ZombieIoSharesPickupsAndRanksByExp()
     {
         var (a, b) = Pair("Join_ZvsZ_Room", "zombieio");
         using (a) using (b)
@@ -161,7 +161,7 @@ public class TwoPlayerTests : GameTest
     }
 
     [Fact]
-    public void Job25_DeadFloorKillsWhoWalksOntoIt()
+    public void DeadFloorKillsWhoWalksOntoIt()
     {
         var (a, b) = Pair("Join_HvsH_Room", "teambattle");
         using (a) using (b)

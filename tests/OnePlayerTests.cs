@@ -1,4 +1,4 @@
-// One short test a job of DESIGN.md, through the scripts as the example joins them.
+// What one player does in the game, through the scripts as the example joins them.
 using System;
 using System.Globalization;
 using System.IO;
@@ -10,7 +10,7 @@ using TapjoyUnity.Internal;
 using UnityEngine;
 using Xunit;
 
-public class JobTests : GameTest
+public class OnePlayerTests : GameTest
 {
     static bool InMode(string mode) => PhotonNetwork.inRoom && Room_Property.Instance.r_mode == mode && PlayerController_Z.Instance != null && PlayerController_Z.Instance.Step_InPlayer >= 1;
 
@@ -22,7 +22,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job01_StartReachesTheLobbyWithOwnCharacter()
+    public void StartReachesTheLobbyWithOwnCharacter()
     {
         ES2.Save("Tester", "PlayerName");
         EngineDriver.LoadScene("combat");
@@ -41,7 +41,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job02_FirstRunAsksForANameAndSavesIt()
+    public void FirstRunAsksForANameAndSavesIt()
     {
         Start(named: false);
         Assert.True(UserSingleton.Instance.UserName_Ob.activeSelf);
@@ -55,7 +55,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job03_ModesAndRoomsAreChosen()
+    public void ModesAndRoomsAreChosen()
     {
         Start();
         Do("click UI_HUDCombat.Join_ZvsZ_Room");
@@ -84,7 +84,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job04_SpectateThenPlay()
+    public void SpectateThenPlay()
     {
         EnterDefence();
         Do("click UI_HUDCombat.EnterRoom", "wait 0.2");
@@ -120,7 +120,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job05_DefenceRoundBringsMonstersAndEnds()
+    public void DefenceRoundBringsMonstersAndEnds()
     {
         EnterDefence();
         Do("click UI_HUDCombat.Do_PlayDirect");
@@ -138,7 +138,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job09_ChatLinesAndRoomMessages()
+    public void ChatLinesAndRoomMessages()
     {
         EnterDefence();
         Do("click UI_HUDCombat.Do_PlayDirect", "wait 0.3");
@@ -154,7 +154,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job10_CouponPaysOnce()
+    public void CouponPaysOnce()
     {
         Start();
         Do("type Coupon.CouponCodeTextUI ZOMBIETOWN", "click Coupon.Check_Coupon");
@@ -172,7 +172,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job11_LevelsAndTheirRewardPaidOnce()
+    public void LevelsAndTheirRewardPaidOnce()
     {
         Start();
         Do("click PlayerLevel.GetEXP 120", "click PlayerLevel.GetEXP 200");
@@ -189,7 +189,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job12_LinksOpenAndRewardsPay()
+    public void LinksOpenAndRewardsPay()
     {
         Start();
         string printed = Printed("click Review.Go_Review", "click Review.Get_Reward", "click FacebookLike.Go_Facebook", "click FacebookLike.Get_Reward",
@@ -202,7 +202,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job13_SettingsAreSavedAndApplied()
+    public void SettingsAreSavedAndApplied()
     {
         Start();
         Do("type Sound.BGM_Bar 0.3", "click Sound.Change_BGM");
@@ -224,7 +224,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job14_SavedLanguagePicksTitleAndBackground()
+    public void SavedLanguagePicksTitleAndBackground()
     {
         var culture = CultureInfo.CurrentUICulture;
         CultureInfo.CurrentUICulture = new CultureInfo("es-ES");
@@ -242,7 +242,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job15_TutorialOnFirstCombatAndDailyPopUps()
+    public void TutorialOnFirstCombatAndDailyPopUps()
     {
         Start();
         Assert.True(StartPopUp.Instance.StartPopUp_Ob[0].activeSelf);
@@ -261,7 +261,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job16_AdsShowUnlessNoAds()
+    public void AdsShowUnlessNoAds()
     {
         Start();
         Assert.Contains("[Tapjoy] ShowContent Video_Skip_Android", Printed("click TapJoy_Ads.Open_Video_Skip", "wait 0.1"));
@@ -271,7 +271,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job17_NewerStoreVersionPromptsAnUpdate()
+    public void NewerStoreVersionPromptsAnUpdate()
     {
         var listener = new HttpListener();
         int port = Port + 1;
@@ -309,7 +309,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job18_KillsReportedToTheBoardAndAchievement()
+    public void KillsReportedToTheBoardAndAchievement()
     {
         Start();
         Do("click Rank.Add_LeaderBoard_KillCount", "click Rank.Add_LeaderBoard_KillCount", "click Achivement.Betrue_Kill_Achivement", "click Rank.Get_LeaderBoard_KillCount");
@@ -319,7 +319,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job19_SupportMailCarriesDeviceDataAndServerLog()
+    public void SupportMailCarriesDeviceDataAndServerLog()
     {
         Start();
         string printed = Printed("click EmailSender.SendMail_ServerLog", "click EmailSender.SendMail_Video");
@@ -329,7 +329,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job20_ShareOpensTheShareSheet()
+    public void ShareOpensTheShareSheet()
     {
         Start();
         Assert.Contains("[Android] startActivity ACTION_SEND text/plain EXTRA_SUBJECT=Zombie Town Online, EXTRA_TITLE=Text Sharing , EXTRA_TEXT=Play Zombie Town Online with me",
@@ -337,7 +337,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job21_WeaponInventoryEquipsOwnedAndLocksOthers()
+    public void WeaponInventoryEquipsOwnedAndLocksOthers()
     {
         Start();
         var icons = UI_OutGame.Instance.WeaponInven_Icon;
@@ -352,7 +352,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job22_ExitAsksThenQuits()
+    public void ExitAsksThenQuits()
     {
         using var copy = new Copy(Port, "Quitter");
         copy.Type("wait 3", "click UI_HUDCombat.Button_Quit");
@@ -363,7 +363,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job23_TapjoyInitHandsSceneEventsToTheSdk()
+    public void TapjoyInitHandsSceneEventsToTheSdk()
     {
         Start();
         Assert.Contains("sceneLoaded combat 0", UnityDependency.SceneEvents);
@@ -373,7 +373,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job24_DefenceZombieChasesAndBitesItsPlayer()
+    public void DefenceZombieChasesAndBitesItsPlayer()
     {
         EnterDefence();
         Do("click UI_HUDCombat.Do_PlayDirect", "wait 0.2");
